@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace T_WPF_WorkFlowNets_MetroUI.Pages.HelpPages
+{
+    public partial class Analysis : UserControl
+    {
+        public Analysis()
+        {
+            // Builds the visual tree declared in the matching XAML; named elements are null before
+            // this call.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace T_WPF_WorkFlowNets_MetroUI.Pages.HelpPages
+{
+    public partial class Open : UserControl
+    {
+        public Open()
+        {
+            // Builds the visual tree declared in the matching XAML; named elements are null before
+            // this call.
+            InitializeComponent();
+        }
+    }
+}
