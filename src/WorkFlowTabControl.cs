@@ -1970,11 +1970,11 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 // connection gone, it returns to Unset and can be used either way again.
                 if (sourceConnector.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
                 {
-                    sourceConnector.ConnectorType = ConnectorType.Unset;
+                    sourceConnector.ConnectorType = ConnectorTypeEnum.UNSET;
                 }
                 if (sinkConnector.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
                 {
-                    sinkConnector.ConnectorType = ConnectorType.Unset;
+                    sinkConnector.ConnectorType = ConnectorTypeEnum.UNSET;
                 }
 
                 DesignerItem outDesignerItem = connection.Source.ParentDesignerItem;
@@ -2465,11 +2465,11 @@ namespace T_WPF_WorkFlowNets_MetroUI
                                     //Specifiy that Condition Task has Input or Output.
                                     if (connection.Source.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
                                     {
-                                        connection.Source.ConnectorType = ConnectorType.Out;
+                                        connection.Source.ConnectorType = ConnectorTypeEnum.OUT;
                                     }
                                     if (connection.Sink.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
                                     {
-                                        connection.Sink.ConnectorType = ConnectorType.In;
+                                        connection.Sink.ConnectorType = ConnectorTypeEnum.IN;
                                     }
                                     drawingCanvas.Children.Add(connection);
                                 }
