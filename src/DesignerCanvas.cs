@@ -217,9 +217,10 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 return;
             Point point = e.GetPosition(this);
             connectionLine.Data = new LineGeometry(connectionSource.Position, point);
-            // The item under the mouse shows its connectors.
+            // The item under the mouse, or near enough to reach its connectors, shows them.
             DesignerItem over = Children.OfType<DesignerItem>().FirstOrDefault(item =>
-                new Rect(Canvas.GetLeft(item), Canvas.GetTop(item), item.ActualWidth, item.ActualHeight).Contains(point));
+                new Rect(Canvas.GetLeft(item) - ConnectorReach, Canvas.GetTop(item) - ConnectorReach,
+                    item.ActualWidth + 2 * ConnectorReach, item.ActualHeight + 2 * ConnectorReach).Contains(point));
             if (over != connectionOver)
             {
                 if (connectionOver != null)

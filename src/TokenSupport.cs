@@ -86,6 +86,11 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     QuestionToken += "- " + TokenSupport.GetDesginerItemInOut(item, true)[0].TaskName + " --> Token\n";
                 }
             }
+            // The run has ended: WorkFlowTabControl enables editing again.
+            if (RaiseEvent != null)
+            {
+                RaiseEvent(null, new TokenRunEventArgs(false));
+            }
             FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage(finishMsgPrimary, titleFinishMsgPrimary, MessageBoxButton.OK);
 
             if (Question.Length != 0)
@@ -2711,9 +2716,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
         /// <summary>
         /// Copy các item được bôi đen
         /// </summary>
-        internal static void CopyCurrentSelection(DesignerCanvas canvas)
+        internal static bool CopyCurrentSelection(DesignerCanvas canvas)
         {
-            Canvas canvasTmp = new Canvas();
             List<DesignerItem> lstDi = (from a in canvas.SelectionService.CurrentSelection where a is DesignerItem select (DesignerItem)a).ToList();
             List<Connection> lstCon = (from a in canvas.SelectionService.CurrentSelection where a is Connection select (Connection)a).ToList();
 
@@ -2723,17 +2727,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 if (x.TaskType.Equals(TaskTypeEnum.StartPoint) || x.TaskType.Equals(TaskTypeEnum.StopPoint))
                 {
                     FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage("Item này không thể Copy", "Cảnh Báo!", MessageBoxButton.OK);
-                    return;
-                }
-                else if (x.RefCanvas != null)
-                {
-                    DesignerCanvas newCanvas = new DesignerCanvas();
-
-                    foreach (var di in x.RefCanvas.Children)
-                    {
-
-                    }
-                    x.RefCanvas = newCanvas;
+                    return false;
                 }
             }
 
@@ -2752,27 +2746,13 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 lstCon.RemoveAt(rem[i]);
             }
 
-            // đưa vào Canvas tmp
-            foreach (DesignerItem di in lstDi)
-            {
-                var x = di;
-                canvasTmp.Children.Add(x); ;
-            }
-
-            foreach (Connection con in lstCon)
-            {
-                var x = con;
-                canvasTmp.Children.Add(x);
-            }
-
-            //start copy
-            List<DesignerCanvas> arrTmp = new List<DesignerCanvas>();
-            arrTmp.Add(canvasTmp as DesignerCanvas);
-            var serializeCanvas = arrTmp.AsEnumerable();
-            XElement serializedCanvas = SerializeDesignerCanvases(serializeCanvas);
+            //start copy: the items stay on the canvas, only their XML goes to the clipboard.
             XElement mergeNode = new XElement("COPY");
-            mergeNode.Add(serializedCanvas);
-
+            mergeNode.Add(SerializeDesignerItems(lstDi));
+            mergeNode.Add(SerializeConnections(lstCon));
+            Clipboard.Clear();
+            Clipboard.SetData(DataFormats.Xaml, mergeNode.ToString());
+            return true;
         }
 
         private static bool ExistDesignerItemInLst(IEnumerable<DesignerItem> lstItems, DesignerItem item)

@@ -173,6 +173,16 @@ namespace T_WPF_WorkFlowNets_MetroUI
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Delete,
                 Delete_Executed, Delete_Enabled));
 
+            // Copy and Cut are enabled as Delete is.
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Copy,
+                Copy_Executed, Delete_Enabled));
+
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Cut,
+                Cut_Executed, Delete_Enabled));
+
+            CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste,
+                Paste_Executed, Paste_Enabled));
+
             CommandBindings.Add(new CommandBinding(AddSubNet,
                 AddSubNet_Executed, AddSubNet_Enabled));
 
@@ -1630,6 +1640,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
                                 case "AndJoin":
                                 case "XorJoin":
                                 case "OrJoin":
+                                case "AndJoin_Multi":
+                                case "XorJoin_Multi":
+                                case "OrJoin_Multi":
                                     joinTask = (item2 as Path).Name;
                                     break;
                                 default:
@@ -1948,12 +1961,90 @@ namespace T_WPF_WorkFlowNets_MetroUI
             DeleteCurrentSelection();
         }
 
+        private void Copy_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            TabControl control = this.FindName("drawingTab") as TabControl;
+            TokenSupport.CopyCurrentSelection(arrCanvas[control.SelectedIndex]);
+        }
+
+        //Cut = Copy, then Delete; nothing is deleted when the copy is refused.
+        private void Cut_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            TabControl control = this.FindName("drawingTab") as TabControl;
+            if (TokenSupport.CopyCurrentSelection(arrCanvas[control.SelectedIndex]))
+            {
+                DeleteCurrentSelection();
+            }
+        }
+
+        private void Paste_Enabled(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = arrCanvas.Count != 0 && !Executing && Clipboard.ContainsData(DataFormats.Xaml);
+        }
+
+        //Paste copied tasks and the connections between them into the current canvas.
+        private void Paste_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            XElement root = LoadSerializedDataFromClipBoard();
+            if (root == null)
+            {
+                return;
+            }
+            TabControl control = this.FindName("drawingTab") as TabControl;
+            DesignerCanvas canvas = arrCanvas[control.SelectedIndex];
+            canvas.SelectionService.ClearSelection();
+            // Each copy gets a new ID; the map turns the IDs the connections name into the new ones.
+            Dictionary<Guid, Guid> newIDs = new Dictionary<Guid, Guid>();
+            foreach (XElement itemXML in root.Elements("DesignerItems").Elements("DesignerItem"))
+            {
+                Guid newID = Guid.NewGuid();
+                DesignerItem item = DeserializeDesignerItem(itemXML, newID, 80, 80);
+                if (item == null)
+                {
+                    return;
+                }
+                newIDs.Add(new Guid(itemXML.Element("ID").Value), newID);
+                item.RefCanvas = null;
+                item.Incoming = 0;
+                item.Outgoing = 0;
+                canvas.Children.Add(item);
+                canvas.SetConnectorDecoratorTemplate(item);
+                canvas.SelectionService.AddToSelection(item);
+            }
+            foreach (XElement connectionXML in root.Elements("Connections").Elements("Connection"))
+            {
+                Connector sourceConnector = canvas.GetConnector(newIDs[new Guid(connectionXML.Element("SourceID").Value)], connectionXML.Element("SourceConnectorName").Value);
+                Connector sinkConnector = canvas.GetConnector(newIDs[new Guid(connectionXML.Element("SinkID").Value)], connectionXML.Element("SinkConnectorName").Value);
+                Connection connection = new Connection(sourceConnector, sinkConnector);
+                Panel.SetZIndex(connection, Int32.Parse(connectionXML.Element("zIndex").Value));
+                sourceConnector.ParentDesignerItem.Outgoing += 1;
+                sinkConnector.ParentDesignerItem.Incoming += 1;
+                if (sourceConnector.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
+                {
+                    sourceConnector.ConnectorType = ConnectorTypeEnum.OUT;
+                }
+                if (sinkConnector.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
+                {
+                    sinkConnector.ConnectorType = ConnectorTypeEnum.IN;
+                }
+                canvas.Children.Add(connection);
+                canvas.SelectionService.AddToSelection(connection);
+            }
+            CheckForTextBlockBindingWithDesignerItem();
+        }
+
         //Delete Current Designer Item.
         private void DeleteCurrentSelection()
         {
             TabControl control = this.FindName("drawingTab") as TabControl;
             int index = control.SelectedIndex;
-            foreach (Connection connection in arrCanvas[index].SelectionService.CurrentSelection.OfType<Connection>())
+            // The selected items go with every connection they have.
+            List<Connection> connections = arrCanvas[index].SelectionService.CurrentSelection.OfType<Connection>().ToList();
+            List<DesignerItem> designerItems = arrCanvas[index].SelectionService.CurrentSelection.OfType<DesignerItem>().ToList();
+            foreach (DesignerItem designerItem in designerItems)
+                foreach (Connector connector in designerItem.GetConnectors())
+                    connections.AddRange(connector.Connections.Where(connection => !connections.Contains(connection)).ToList());
+            foreach (Connection connection in connections)
             {
 
                 arrCanvas[index].Children.Remove(connection);
@@ -1982,6 +2073,10 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
                 DesignerItem inDesignerItem = connection.Sink.ParentDesignerItem;
                 inDesignerItem.Incoming = (sinkConnector.Connections.Count);
+            }
+            foreach (DesignerItem designerItem in designerItems)
+            {
+                arrCanvas[index].Children.Remove(designerItem);
             }
             arrCanvas[index].SelectionService.ClearSelection();
             UpdateZIndex();
