@@ -273,15 +273,25 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 (sinkItem.TaskType == TaskTypeEnum.Condition && sink.ConnectorType == ConnectorTypeEnum.OUT))
                 return;
 
+            AddConnection(source, sink);
+        }
+
+        /// <summary>
+        /// Adds a connection from source to sink on top of the canvas: the two items count it,
+        /// and a Condition's connector takes the way it is used (OUT as the source, IN as the sink).
+        /// </summary>
+        internal Connection AddConnection(Connector source, Connector sink)
+        {
             Connection connection = new Connection(source, sink);
             Canvas.SetZIndex(connection, Children.Count);
             Children.Add(connection);
-            sourceItem.Outgoing += 1;
-            sinkItem.Incoming += 1;
-            if (sourceItem.TaskType == TaskTypeEnum.Condition)
+            source.ParentDesignerItem.Outgoing += 1;
+            sink.ParentDesignerItem.Incoming += 1;
+            if (source.ParentDesignerItem.TaskType == TaskTypeEnum.Condition)
                 source.ConnectorType = ConnectorTypeEnum.OUT;
-            if (sinkItem.TaskType == TaskTypeEnum.Condition)
+            if (sink.ParentDesignerItem.TaskType == TaskTypeEnum.Condition)
                 sink.ConnectorType = ConnectorTypeEnum.IN;
+            return connection;
         }
 
         #endregion

@@ -2015,20 +2015,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             {
                 Connector sourceConnector = canvas.GetConnector(newIDs[new Guid(connectionXML.Element("SourceID").Value)], connectionXML.Element("SourceConnectorName").Value);
                 Connector sinkConnector = canvas.GetConnector(newIDs[new Guid(connectionXML.Element("SinkID").Value)], connectionXML.Element("SinkConnectorName").Value);
-                Connection connection = new Connection(sourceConnector, sinkConnector);
-                Panel.SetZIndex(connection, Int32.Parse(connectionXML.Element("zIndex").Value));
-                sourceConnector.ParentDesignerItem.Outgoing += 1;
-                sinkConnector.ParentDesignerItem.Incoming += 1;
-                if (sourceConnector.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
-                {
-                    sourceConnector.ConnectorType = ConnectorTypeEnum.OUT;
-                }
-                if (sinkConnector.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
-                {
-                    sinkConnector.ConnectorType = ConnectorTypeEnum.IN;
-                }
-                canvas.Children.Add(connection);
-                canvas.SelectionService.AddToSelection(connection);
+                canvas.SelectionService.AddToSelection(canvas.AddConnection(sourceConnector, sinkConnector));
             }
             CheckForTextBlockBindingWithDesignerItem();
         }
