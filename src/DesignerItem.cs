@@ -662,6 +662,13 @@ namespace T_WPF_WorkFlowNets_MetroUI
             TaskName = e.TaskName;
             if (TaskType.Equals(TaskTypeEnum.Condition) == false)
             {
+                // A changed path drops the earlier file's data; an unchanged one keeps it.
+                if (ResourcePath != e.ResourcePath)
+                    lock (encodeLock)
+                    {
+                        EncodeBase64 = string.Empty;
+                        OriginFileType = string.Empty;
+                    }
                 ResourcePath = e.ResourcePath;
                 TimeMax = e.TimeMax;
                 timeMin = e.TimeMin;
@@ -673,7 +680,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 {
                     string fileType = System.IO.Path.GetExtension(ResourcePath);
                     this.OriginFileType = fileType;
-                    Thread thread = new Thread(() => Base64Encoder(ResourcePath));
+                    string resourcePath = ResourcePath;
+                    Thread thread = new Thread(() => Base64Encoder(resourcePath));
                     thread.Start();
                     TokenSupport.SetVisibilityBtnInDesignerItem(this, Visibility.Visible, btnDieuKhien.btnResource);
 
@@ -699,18 +707,32 @@ namespace T_WPF_WorkFlowNets_MetroUI
         /// <param name="resourcePath"></param>
         void Base64Encoder(string resourcePath)
         {
-            // Reads the whole file into memory. Convert.ToInt32 throws for files larger than
-            // int.MaxValue bytes, and Base64 output grows by about 4/3, so a 3 MB file gives
-            // roughly 4 MB of text.
-            System.IO.FileStream tempFile = new System.IO.FileStream(resourcePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-            byte[] buffer = new byte[tempFile.Length];
-            tempFile.Read(buffer, 0, Convert.ToInt32(tempFile.Length));
-            tempFile.Close();
-            // Convert the binary input into Base64 output. 
-            string base64String = Convert.ToBase64String(buffer, 0, buffer.Length);
-            EncodeBase64 = base64String;
-
+            try
+            {
+                // Reads the whole file into memory. Convert.ToInt32 throws for files larger than
+                // int.MaxValue bytes, and Base64 output grows by about 4/3, so a 3 MB file gives
+                // roughly 4 MB of text.
+                System.IO.FileStream tempFile = new System.IO.FileStream(resourcePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                byte[] buffer = new byte[tempFile.Length];
+                tempFile.Read(buffer, 0, Convert.ToInt32(tempFile.Length));
+                tempFile.Close();
+                // Convert the binary input into Base64 output. 
+                string base64String = Convert.ToBase64String(buffer, 0, buffer.Length);
+                // Only the file still chosen is kept: an earlier file's encoding that ends later
+                // is dropped.
+                lock (encodeLock)
+                    if (resourcePath == ResourcePath)
+                        EncodeBase64 = base64String;
+            }
+            catch (Exception ex)
+            {
+                // A file that is locked, removed or too large is not encoded; the message is shown
+                // on the window's thread.
+                Dispatcher.BeginInvoke(new Action(() => ModernDialog.ShowMessage(ex.Message, "Lỗi!", MessageBoxButton.OK)));
+            }
         }
+
+        private readonly object encodeLock = new object();
 
 
         /// <summary>

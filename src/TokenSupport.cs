@@ -556,6 +556,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                                     item.TimeMaxCount = item.TimeMax;
                                     item.StartTime();
                                 }
+                                // Removed first, so an item started again is not subscribed twice.
+                                item.CustomTimerEvent -= item_CustomTimerEvent;
                                 item.CustomTimerEvent += new EventHandler<CustomTimerEventArgs>(item_CustomTimerEvent);
 
                             }
@@ -621,6 +623,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                                     item.TimeMaxCount = item.TimeMax;
                                     item.StartTime();
                                 }
+                                item.CustomTimerEvent -= item_CustomTimerEvent;
                                 item.CustomTimerEvent += new EventHandler<CustomTimerEventArgs>(item_CustomTimerEvent);
                             }
                             else
@@ -1825,7 +1828,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
         }
         internal static string Generate_FileNameByOnTimer()
         {
-            string dateTime = "temp" + DateTime.Now.ToString("hhmmss");
+            // Date and milliseconds too, so no earlier task's file in WorkFlowTemp has this name.
+            string dateTime = "temp" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
             return dateTime;
         }
         internal static void ExecuteTaskCurrent(DesignerItem current, List<DesignerCanvas> arrCanvas, TabControl control)
@@ -2668,6 +2672,19 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         }
 
+        /// <summary>
+        /// The types an item's content may hold: those of WPF's own assemblies, less the ones that
+        /// call a method or load more markup (data providers, resource dictionaries, frames).
+        /// </summary>
+        internal static bool IsContentType(Type type)
+        {
+            string[] assemblies = { "PresentationFramework", "PresentationCore", "WindowsBase", "System.Xaml" };
+            return type != null && assemblies.Contains(type.Assembly.GetName().Name)
+                && !typeof(DataSourceProvider).IsAssignableFrom(type)
+                && !typeof(ResourceDictionary).IsAssignableFrom(type)
+                && !typeof(Frame).IsAssignableFrom(type);
+        }
+
         internal static DesignerItem DeserializeDesignerItem(XElement itemXML, Guid id,
                                     double OffsetX, double OffsetY)
         {
@@ -2703,6 +2720,12 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
             // parse content
             string xamlString = itemXML.Element("Content").Value;
+            // The content is read only when it holds WPF's own types and calls no factory method.
+            using (System.Xaml.XamlXmlReader check = new System.Xaml.XamlXmlReader(XmlReader.Create(new StringReader(xamlString)), XamlReader.GetWpfSchemaContext()))
+                while (check.Read())
+                    if ((check.NodeType == System.Xaml.XamlNodeType.StartObject && !IsContentType(check.Type.UnderlyingType))
+                        || (check.NodeType == System.Xaml.XamlNodeType.StartMember && check.Member == System.Xaml.XamlLanguage.FactoryMethod))
+                        throw new XamlParseException("Nội dung của Item có kiểu không được phép: " + check.Type + check.Member);
             StringReader stringReader = new StringReader(xamlString);
             XmlReader xmlReader = XmlReader.Create(stringReader);
             object content = XamlReader.Load(xmlReader);
@@ -2830,6 +2853,7 @@ btnDieuKhien btn)
                                     item.TimeMaxCount = item.TimeMax;
                                     item.StartTime();
                                 }
+                                item.CustomTimerEvent -= item_CustomTimerEvent;
                                 item.CustomTimerEvent += new EventHandler<CustomTimerEventArgs>(item_CustomTimerEvent);
 
                             }

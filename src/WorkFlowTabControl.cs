@@ -304,8 +304,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
             Analysis_Executed(sender, e);
             if (ExecutedFlag)
             {
-                // The handler is added on every start and never removed here, so repeated runs add
-                // more subscriptions to the same static event.
+                // The handler is removed before it is added, so repeated runs keep one subscription
+                // to the static event.
+                TokenSupport.RaiseEvent -= TokenSupport_RaiseEvent;
                 TokenSupport.RaiseEvent += new EventHandler<TokenRunEventArgs>(TokenSupport_RaiseEvent);
                 WorkFlowTabControl.Executing = true;
                 TabControl control = this.FindName("drawingTab") as TabControl;
@@ -347,10 +348,10 @@ namespace T_WPF_WorkFlowNets_MetroUI
             TabControl control = this.FindName("drawingTab") as TabControl;
             int index = control.SelectedIndex;
             DesignerItem selectedItem = arrCanvas[index].SelectionService.CurrentSelection.OfType<DesignerItem>().First();
-            if (selectedItem.FlagError)
+            if (selectedItem.FlagError && selectedItem.RefCanvas != null)
             {
-                // This jumps to the sub-net canvas referenced by the erroneous item. A null
-                // RefCanvas gives index -1.
+                // This jumps to the sub-net canvas referenced by the erroneous item; an item with
+                // no sub-net has only its tooltip to show.
                 control.SelectedIndex = (arrCanvas.IndexOf(selectedItem.RefCanvas));
             }    
         }
@@ -524,6 +525,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             Analysis_Executed(sender, e);
             if (ExecutedFlag)
             {
+                TokenSupport.RaiseEvent -= TokenSupport_RaiseEvent;
                 TokenSupport.RaiseEvent += new EventHandler<TokenRunEventArgs>(TokenSupport_RaiseEvent);
                 WorkFlowTabControl.Executing = true;
                 TabControl control = this.FindName("drawingTab") as TabControl;
@@ -706,10 +708,12 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         {
                             foreach (var con1 in con.Connections)
                             {
-                                // Connections are removed from the canvas and from the counters
-                                // here. The connector's list is cleared only after the loop,
-                                // because modifying it inside the foreach would throw.
+                                // Connections are removed from the canvas, from the other end's
+                                // list and from the counters here. The connector's own list is
+                                // cleared only after the loop, because modifying it inside the
+                                // foreach would throw.
                                 arrCanvas[index].Children.Remove(con1);
+                                (con1.Source == con ? con1.Sink : con1.Source).Connections.Remove(con1);
                                 con1.Source.ParentDesignerItem.Outgoing -= 1;
                                 con1.Sink.ParentDesignerItem.Incoming -= 1;
                             }
@@ -947,6 +951,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                                 con1.Source.ParentDesignerItem.Outgoing -= 1;
                                 con1.Sink.ParentDesignerItem.Incoming -= 1;
                                 arrCanvas[index].Children.Remove(con1);
+                                (con1.Source == con ? con1.Sink : con1.Source).Connections.Remove(con1);
                                
                             }
                             con.Connections.Clear();
@@ -2037,9 +2042,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 arrCanvas[index].Children.Remove(connection);
 
                 Connector sourceConnector = connection.Source;
-                // The connection is removed from both connectors' lists. The counters are then
-                // recomputed from the list sizes rather than decremented, so they match what
-                // remains.
+                // The connection is removed from both connectors' lists, and each item's counter
+                // loses one: an item has several connectors, so one list's size is not its count.
                 sourceConnector.Connections.Remove(connection);
                 Connector sinkConnector = connection.Sink;
                 sinkConnector.Connections.Remove(connection);
@@ -2056,10 +2060,10 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 }
 
                 DesignerItem outDesignerItem = connection.Source.ParentDesignerItem;
-                outDesignerItem.Outgoing = (sourceConnector.Connections.Count);
+                outDesignerItem.Outgoing -= 1;
 
                 DesignerItem inDesignerItem = connection.Sink.ParentDesignerItem;
-                inDesignerItem.Incoming = (sinkConnector.Connections.Count);
+                inDesignerItem.Incoming -= 1;
             }
             foreach (DesignerItem designerItem in designerItems)
             {
@@ -2239,16 +2243,18 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 // that case too.
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage(ex.Message, "Lỗi!", MessageBoxButton.OK);
                 return false;
             }
         }
 
+        // One generator for all names: a new one seeded from the clock in the same instant would
+        // give the same number again.
+        private static Random rnd = new Random();
         private string Generate_FileName()
         {
-            Random rnd = new Random();
             // The name is the 12-hour clock time plus a random number below 100000, for example
             // "temp0314079342". Two calls in the same second could in principle produce the same
             // name.
@@ -2401,8 +2407,15 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     foreach (XElement designerCanvas in designCanvases)
                     {
                         XElement designerCanvasXML = designerCanvas;
-                        string name = designerCanvasXML.Element("Name").Value;
-                        bool isPrimary = bool.Parse(designerCanvasXML.Element("IsPrimary").Value);
+                        string name = (string)designerCanvasXML.Element("Name");
+                        bool isPrimary;
+                        // A canvas with no name, or an IsPrimary that is not a bool, abandons the file.
+                        if (name == null || !bool.TryParse((string)designerCanvasXML.Element("IsPrimary"), out isPrimary))
+                        {
+                            arrCanvas.Clear();
+                            FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage("Lỗi đọc XML DesignerCanvas, do dữ liệu bị thay đổi, vui lòng thử lại sau.", "Lỗi!", MessageBoxButton.OK);
+                            return;
+                        }
 
                         DesignerCanvas drawingSurface = new DesignerCanvas();
                         drawingSurface.Name = name;
@@ -2430,9 +2443,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     {
                         foreach (XElement itemXML in designerItems)
                         {
-                            Guid id = new Guid(itemXML.Element("ID").Value);
-                            DesignerItem container = DeserializeDesignerItem(itemXML, id, 0, 0);//To be opened file.
-                            // One item that fails to deserialize abandons the whole file.
+                            Guid id;
+                            DesignerItem container = Guid.TryParse((string)itemXML.Element("ID"), out id) ? DeserializeDesignerItem(itemXML, id, 0, 0) : null;//To be opened file.
+                            // One item that has no ID or fails to deserialize abandons the whole file.
                             // arrCanvas is cleared, so the final check reports the load as failed.
                             if (container == null)
                             {
@@ -2463,9 +2476,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         return;
                     }
 
-                    // An empty OwnerDesignerItem marks the primary net. Any other value is the
-                    // Guid of the item that owns this sub-net.
-                    if (!designerCanvasXML.Element("OwnerDesignerItem").Value.Equals(String.Empty))
+                    // An empty or missing OwnerDesignerItem marks the primary net. Any other value
+                    // is the Guid of the item that owns this sub-net; one that is not a Guid owns none.
+                    if (!String.IsNullOrEmpty((string)designerCanvasXML.Element("OwnerDesignerItem")))
                     {
                         string name = designerCanvasXML.Element("Name").Value;
                         foreach (DesignerCanvas drawingCanvas in arrCanvas)
@@ -2474,7 +2487,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                             // DesignerItems, since connections are added in the next pass.
                             foreach (DesignerItem designerItem in drawingCanvas.Children)
                             {
-                                Guid oriName = new Guid(designerCanvasXML.Element("OwnerDesignerItem").Value);
+                                Guid oriName;
+                                Guid.TryParse(designerCanvasXML.Element("OwnerDesignerItem").Value, out oriName);
                                 if (oriName.Equals(designerItem.ID))
                                 {
                                     foreach (DesignerCanvas drawingCanvasRelate in arrCanvas)
@@ -2524,8 +2538,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
                                 FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage("Lỗi Load Connection XML, do cấu trúc bị thay đổi.", "Lỗi!", MessageBoxButton.OK);
                                 return;
                             }
-                            string sourceConnectorName = connectionXML.Element("SourceConnectorName").Value;
-                            string sinkConnectorName = connectionXML.Element("SinkConnectorName").Value;
+                            // A missing connector name finds no connector and is reported below.
+                            string sourceConnectorName = (string)connectionXML.Element("SourceConnectorName") ?? String.Empty;
+                            string sinkConnectorName = (string)connectionXML.Element("SinkConnectorName") ?? String.Empty;
                             foreach (DesignerCanvas drawingCanvas in arrCanvas)
                             {
                                 if (drawingCanvas.Name.Equals(designerCanvasXML.Element("Name").Value))
@@ -2542,8 +2557,10 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
                                     Connection connection = new Connection(sourceConnector, sinkConnector);
                                     // The saved z-index is restored so connections keep their
-                                    // stacking relative to the items.
-                                    Panel.SetZIndex(connection, Int32.Parse(connectionXML.Element("zIndex").Value));
+                                    // stacking relative to the items; an unreadable one gives 0.
+                                    int zIndex;
+                                    Int32.TryParse((string)connectionXML.Element("zIndex"), out zIndex);
+                                    Panel.SetZIndex(connection, zIndex);
                                     //Specifiy that Condition Task has Input or Output.
                                     if (connection.Source.ParentDesignerItem.TaskType.Equals(TaskTypeEnum.Condition))
                                     {

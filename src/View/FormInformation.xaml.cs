@@ -74,9 +74,9 @@ namespace T_WPF_WorkFlowNets_MetroUI.View
                 txtTimeMin.Focus();
                 txtTimeMin.SelectAll();
             }
-            // After a failed parse the value is 0, so this compares against 0; after a successful
-            // submit the window is already closed.
-            if (intmax < intmin)
+            // Compared only when both parsed, since a failed parse leaves its value at 0; after a
+            // successful submit the window is already closed.
+            if (isint && isint1 && intmax < intmin)
             {
                 ModernDialog.ShowMessage("Max phải lớn hơn hoặc bằng Min.", "Cảnh báo!", MessageBoxButton.OK);
                 txtTimeMax.Focus();

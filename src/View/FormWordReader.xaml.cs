@@ -67,6 +67,8 @@ namespace T_WPF_WorkFlowNets_MetroUI.View
             if (wordXps == null)
                 return;
             documentviewWord.Document = wordXps.GetFixedDocumentSequence();
+            // The XPS is closed and its temp file deleted when the viewer closes.
+            Closed += (s, ev) => { wordXps.Close(); File.Delete(xpsFilename); };
         }
     }
 }
