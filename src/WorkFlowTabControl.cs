@@ -240,7 +240,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
                PresentationSub_Executed, PresentationSub_Enable));
 
 
-            //Below is working on jobs
             CommandBindings.Add(new CommandBinding(Alert,
                Alert_Executed, Alert_Enabled));
 
@@ -1942,7 +1941,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             if (control != null)
             {
                 DesignerCanvas obj = Generate_TabItem_DesignerCanvas(control);//Add SubNet
-                if (obj == null)// Audit : Alert for NULL
+                if (obj == null)
                 {
                     FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage("Tạo sơ đồ con không thành.", "Cảnh Báo!", MessageBoxButton.OK);
                     return;
@@ -2725,7 +2724,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             // "drawingNet1" when there are no items.
             return "drawingNet" + (this.Items.Count + 1).ToString();
         }
-        //Update Layer for Connections => OK!
+        //Update Layer for Connections
         private void UpdateZIndex()
         {
             TabControl control = this.FindName("drawingTab") as TabControl;
