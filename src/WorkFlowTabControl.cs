@@ -2184,8 +2184,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     page = new FixedPage()
                     {
                         Background = System.Windows.Media.Brushes.White,
-                        Width = 1440,
-                        Height = 1152
+                        Width = PaperWidth * Dpi,
+                        Height = PaperHeight * Dpi
                     };
                     TextBlock text = new TextBlock()
                     {
@@ -2205,7 +2205,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     // Each page is 1440 x 1152 device-independent units, which at 96 DPI is 15 x
                     // 12 inches. The title and the canvas are each offset 72 and 192 units from
                     // the top-left corner.
-                    var size = new System.Windows.Size(1440, 1152);
+                    var size = new System.Windows.Size(PaperWidth * Dpi, PaperHeight * Dpi);
                     // A FixedPage must be measured, arranged and laid out by hand before it is
                     // written. Otherwise the canvas inside it has no size and is written out
                     // blank.
