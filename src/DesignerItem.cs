@@ -832,7 +832,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         DragThumb thumb = this.Template.FindName("PART_DragThumb", this) as DragThumb;
                         if (thumb != null)
                         {
-                            ControlTemplate template = DesignerItem.GetDragThumbTemplate(contentVisual) as ControlTemplate;
+                            ControlTemplate template = DesignerItem.GetDragThumbTemplate(contentVisual);
                             if (template != null)
                                 thumb.Template = template;
                         }
@@ -924,7 +924,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             int count = VisualTreeHelper.GetChildrenCount(parent);
             for (int i = 0; i < count; i++)
             {
-                DependencyObject child = (DependencyObject)VisualTreeHelper.GetChild(parent, i);
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
                 if (child is Connector)
                     connectors.Add(child as Connector);
                 else

@@ -1865,9 +1865,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         List<DesignerItem> lstSink = GetDesginerItemInOut(current, false);
                         if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                         {
-                            foreach (var x in lstSink)
+                            foreach (DesignerItem temp in lstSink)
                             {
-                                DesignerItem temp = x as DesignerItem;
                                 SetActive(temp, true);
                                 SetActive(GetDesginerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
                                 if (temp.TaskType == TaskTypeEnum.StopPoint || GetDesginerItemInOut(temp, false)[0].JoinCode == SplitJoinType.NONE)
@@ -1948,9 +1947,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     var tempNext = lstSink[0];
                     if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                     {
-                        foreach (var x in lstSink)
+                        foreach (DesignerItem temp in lstSink)
                         {
-                            DesignerItem temp = x as DesignerItem;
                             SetActive(temp, true);
                             SetActive(GetDesginerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
                             if (GetDesginerItemInOut(temp, false)[0].JoinCode == SplitJoinType.NONE)
@@ -1990,9 +1988,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     List<DesignerItem> lstSink = GetDesginerItemInOut(current, false);
                     if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                     {
-                        foreach (var x in lstSink)
+                        foreach (DesignerItem temp in lstSink)
                         {
-                            DesignerItem temp = x as DesignerItem;
                             SetActive(temp, true);
                             SetActive(GetDesginerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
                         }

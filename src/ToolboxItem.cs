@@ -27,7 +27,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         {
             base.OnPreviewMouseDown(e);
             // Recorded on preview so the point is set even when a child element handles the press.
-            dragStartPoint = new Point?(e.GetPosition(this));
+            dragStartPoint = e.GetPosition(this);
         }
 
         protected override void OnMouseMove(MouseEventArgs e)

@@ -1004,7 +1004,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         //Add Next Task Button For Selected DesignerItem
         private void AddNextTaskButton(Canvas container, DesignerItem selectedItem, TextBlock txtName)
         {
-            TokenSupport.MapButton(container, this as Control, selectedItem, txtName);
+            TokenSupport.MapButton(container, this, selectedItem, txtName);
         }
 
         //Check for Disable Connector on Both Way.
@@ -2730,8 +2730,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
             TabControl control = this.FindName("drawingTab") as TabControl;
             int index = control.SelectedIndex;
             List<UIElement> ZIndexUpdated = (from item in ArrCanvas[index].Children.Cast<UIElement>()
-                                             orderby Canvas.GetZIndex(item as UIElement)
-                                             select item).ToList<UIElement>();
+                                             orderby Canvas.GetZIndex(item)
+                                             select item).ToList();
             for (int i = 0; i < ZIndexUpdated.Count; i++)
             {
                 Canvas.SetZIndex(ZIndexUpdated[i], i);
@@ -2976,9 +2976,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     // Files are first written to the WorkFlowTemp folder and then copied to the
                     // folder the user picks. A file of the same name in that folder is
                     // overwritten.
-                    File.Copy(path, System.IO.Path.Combine((folderName), System.IO.Path.GetFileName(path)), true);
+                    File.Copy(path, System.IO.Path.Combine(folderName, System.IO.Path.GetFileName(path)), true);
                 }
-                FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage("Export thành công tại vị trí: " + dlg.SelectedPath.ToString(), "Thành công!", MessageBoxButton.OK);
+                FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage("Export thành công tại vị trí: " + dlg.SelectedPath, "Thành công!", MessageBoxButton.OK);
                 return;
             }
         }
