@@ -585,9 +585,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             {
                 timer.IsEnabled = false;
                 timer.Stop();
-                Canvas tmpCanvas = this.Content as Canvas;
-                Canvas tmp1Canvas = new Canvas();
-                tmpCanvas.Background = tmp1Canvas.Background;
+                (this.Content as Canvas).Background = new Canvas().Background;
             }
         }
         /// <summary>
@@ -678,8 +676,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 // afterwards.
                 if (string.IsNullOrEmpty(ResourcePath) == false && System.IO.File.Exists(ResourcePath))
                 {
-                    string fileType = System.IO.Path.GetExtension(ResourcePath);
-                    this.OriginFileType = fileType;
+                    this.OriginFileType = System.IO.Path.GetExtension(ResourcePath);
                     string resourcePath = ResourcePath;
                     Thread thread = new Thread(() => Base64Encoder(resourcePath));
                     thread.Start();

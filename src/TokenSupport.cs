@@ -61,7 +61,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
         private static void CheckErrorFinish()
         {
             int count = table.Count - 1;
-            int temp = table.ElementAt(count).HsCollection.Count;
             string Question = string.Empty;
             string QuestionToken = string.Empty;
             runingFlag = false;
@@ -307,14 +306,13 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     Connection conT = a as Connection;
                     if (conT.ID == con.ID)
                     {
-                        var tmp = conT;
                         if (inComing)
                         {
-                            return tmp.Sink.ParentDesignerItem;
+                            return conT.Sink.ParentDesignerItem;
                         }
                         else
                         {
-                            return tmp.Source.ParentDesignerItem;
+                            return conT.Source.ParentDesignerItem;
                         }
                     }
                 }
@@ -341,7 +339,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         internal static DesignerItem GetDesigerItem(DesignerCanvas canvas, Guid id)
         {
-            DesignerItem store = new DesignerItem();
             foreach (var a in canvas.Children)
             {
                 if (a is DesignerItem)
@@ -358,7 +355,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         internal static DesignerItem GetDesigerItem(DesignerCanvas canvas, TaskTypeEnum type)
         {
-            DesignerItem store = new DesignerItem();
             foreach (var a in canvas.Children)
             {
                 if (a is DesignerItem)
@@ -393,8 +389,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             {
                 if (con.GetInfo().Orientation == ConnectorOrientation.Right)
                 {
-                    var lstCon = con.Connections;
-                    foreach (var conTmp in lstCon)
+                    foreach (var conTmp in con.Connections)
                     {
 
                         returnLst.Add(conTmp.Sink);
@@ -414,8 +409,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             {
                 if (con.GetInfo().Orientation == ConnectorOrientation.Left)
                 {
-                    var lstCon = con.Connections;
-                    foreach (var conTmp in lstCon)
+                    foreach (var conTmp in con.Connections)
                     {
 
                         returnLst.Add(conTmp.Source);
@@ -433,24 +427,19 @@ namespace T_WPF_WorkFlowNets_MetroUI
             List<Connector> returnLst = new List<Connector>();
             foreach (Connector connector in lst)
             {
-                List<Connection> lstCon = new List<Connection>();
                 if (left && connector.GetInfo().Orientation == ConnectorOrientation.Left)
                 {
-                    lstCon = connector.Connections;
-                    foreach (Connection conTmp in lstCon)
+                    foreach (Connection conTmp in connector.Connections)
                     {
-                        var a = conTmp;
-                        returnLst.Add(a.Source);
+                        returnLst.Add(conTmp.Source);
                     }
                     break;
                 }
                 if (!left && connector.GetInfo().Orientation == ConnectorOrientation.Right)
                 {
-                    lstCon = connector.Connections;
-                    foreach (Connection conTmp in lstCon)
+                    foreach (Connection conTmp in connector.Connections)
                     {
-                        var a = conTmp;
-                        returnLst.Add(a.Sink);
+                        returnLst.Add(conTmp.Sink);
                     }
                     break;
                 }
@@ -691,8 +680,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         internal static void SetVisibilityBtnInConnection(Connection connection, Visibility visib)
         {
             DesignerCanvas canvas = connection.Parent as DesignerCanvas;
-            var tmp = connection.Template;
-            Button button = tmp.FindName("btnNextConnection", connection) as Button;
+            Button button = connection.Template.FindName("btnNextConnection", connection) as Button;
             if (button != null)
             {
                 button.Visibility = visib;
@@ -1829,8 +1817,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         internal static string Generate_FileNameByOnTimer()
         {
             // Date and milliseconds too, so no earlier task's file in WorkFlowTemp has this name.
-            string dateTime = "temp" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
-            return dateTime;
+            return "temp" + DateTime.Now.ToString("yyyyMMddHHmmssfff");
         }
         internal static void ExecuteTaskCurrent(DesignerItem current, List<DesignerCanvas> arrCanvas, TabControl control)
         {
@@ -1897,7 +1884,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         if (flagAuto)
                         {
                             int count = table.Count - 1;
-                            int temp = table.ElementAt(count).HsCollection.Count;
                             if (table.ElementAt(count).HsCollection.Count != 0)
                             {
                                 TokenSupport.countTimer = TokenSupport.originDeplay;
@@ -1944,7 +1930,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     SetActive(preToken, false);
                     SetActive(current, false);
                     List<DesignerItem> lstSink = GetDesginerItemInOut(current, false);
-                    var tempNext = lstSink[0];
                     if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                     {
                         foreach (DesignerItem temp in lstSink)
@@ -2031,7 +2016,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     if (flagAuto)
                     {
                         int count = table.Count - 1;
-                        int temp = table.ElementAt(count).HsCollection.Count;
                         if (table.ElementAt(count).HsCollection.Count != 0)
                         {
                             TokenSupport.countTimer = TokenSupport.originDeplay;
@@ -2145,8 +2129,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         }
         internal static void SetVisibilityBtnInConnectionNoCollection(Connection connection, Visibility visib)
         {
-            var tmp = connection.Template;
-            Button button = tmp.FindName("btnNextConnection", connection) as Button;
+            Button button = connection.Template.FindName("btnNextConnection", connection) as Button;
             if (button != null)
             {
                 button.Visibility = visib;
@@ -2211,8 +2194,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         private static int RanDomIndex(HashSet<UIElement> hashSet)
         {
             Random r = new Random();
-            int RanDom = r.Next(0, hashSet.Count);
-            return RanDom;
+            return r.Next(0, hashSet.Count);
         }
 
         // xử lí khi bắt đầu
@@ -2228,8 +2210,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         internal static void CallItemAuto(HashSet<UIElement> hs, List<DesignerCanvas> arrCanvas, TabControl control)
         {
-            int RanDomTmp = RanDomIndex(hs);
-            UIElement item = hs.ElementAt(RanDomTmp);
+            UIElement item = hs.ElementAt(RanDomIndex(hs));
             if (item is DesignerItem)
             {
                 DesignerItem designerItem = item as DesignerItem;
@@ -2743,8 +2724,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
             foreach (DesignerItem item in lstDi)
             {
-                var x = item;
-                if (x.TaskType.Equals(TaskTypeEnum.StartPoint) || x.TaskType.Equals(TaskTypeEnum.StopPoint))
+                if (item.TaskType.Equals(TaskTypeEnum.StartPoint) || item.TaskType.Equals(TaskTypeEnum.StopPoint))
                 {
                     FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage("Item này không thể Copy", "Cảnh Báo!", MessageBoxButton.OK);
                     return false;
@@ -2755,10 +2735,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
             List<int> rem = new List<int>();
             foreach (Connection cn in lstCon)
             {
-                var x = cn;
-                if (!ExistDesignerItemInLst(lstDi, x.Source.ParentDesignerItem) || !ExistDesignerItemInLst(lstDi, x.Sink.ParentDesignerItem))
+                if (!ExistDesignerItemInLst(lstDi, cn.Source.ParentDesignerItem) || !ExistDesignerItemInLst(lstDi, cn.Sink.ParentDesignerItem))
                 {
-                    rem.Add(lstCon.IndexOf(x));
+                    rem.Add(lstCon.IndexOf(cn));
                 }
             }
             for (int i = rem.Count - 1; i >= 0; i--)
@@ -2779,8 +2758,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         {
             foreach (DesignerItem di in lstItems)
             {
-                var x = di;
-                if (x.ID.Equals(item.ID))
+                if (di.ID.Equals(item.ID))
                 {
                     return true;
                 }
@@ -2948,8 +2926,7 @@ btnDieuKhien btn)
 
             foreach (Connector con in lst)
             {
-                var lstTmp = con.Connections;
-                foreach (Connection a in lstTmp)
+                foreach (Connection a in con.Connections)
                 {
                     if (inComeing)
                     {

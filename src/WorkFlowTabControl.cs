@@ -439,15 +439,11 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         private void NextConnection_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            TabControl control = this.FindName("drawingTab") as TabControl;
-
             // Only the routed source tells which connection was activated, so a source that is not
             // a Connection is ignored.
             Connection selectedItem = e.Source as Connection;
             if(selectedItem!=null)
             {
-                DesignerCanvas cv = selectedItem.Parent as DesignerCanvas;
-                int index = arrCanvas.IndexOf(cv);
                 TokenSupport.ExecuteconnectionCurrent(selectedItem, false);
             }
         }
@@ -549,7 +545,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
             TabControl control = this.FindName("drawingTab") as TabControl;
             // After analysis the view always returns to the primary net, which is the first canvas
             // and the first tab.
-            DesignerItem startPoint = TokenSupport.GetDesigerItem(arrCanvas[0], TaskTypeEnum.StartPoint);
             arrCanvas[0].Focus();
             (control.Items[0] as TabItem).Focus();
             if (flag)
@@ -1062,36 +1057,28 @@ namespace T_WPF_WorkFlowNets_MetroUI
                                 return this.FindResource("AtomicTask_NoneSplitJoin") as Path;
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = RemoveExisting_JoinResource("AtomicTask_NoneSplitJoin", designerItem);
-                                return container;
+                                return RemoveExisting_JoinResource("AtomicTask_NoneSplitJoin", designerItem);
                             }
                         case TaskTypeEnum.CompositeTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                                 return this.FindResource("CompositeTask_NoneSplitJoin") as Path;
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = RemoveExisting_JoinResource("CompositeTask_NoneSplitJoin", designerItem);
-                                return container;
+                                return RemoveExisting_JoinResource("CompositeTask_NoneSplitJoin", designerItem);
                             }
                         case TaskTypeEnum.MultiAtomicTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                                 return this.FindResource("MultiAtomicTask_NoneSplitJoin") as Path;
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = RemoveExisting_JoinResource("MultiAtomicTask_NoneSplitJoin", designerItem);
-                                return container;
+                                return RemoveExisting_JoinResource("MultiAtomicTask_NoneSplitJoin", designerItem);
                             }
                         case TaskTypeEnum.MultiCompositeTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                                 return this.FindResource("MultiCompositeTask_NoneSplitJoin") as Path;
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = RemoveExisting_JoinResource("MultiCompositeTask_NoneSplitJoin", designerItem);
-                                return container;
+                                return RemoveExisting_JoinResource("MultiCompositeTask_NoneSplitJoin", designerItem);
                             }
                         default:
                             break;
@@ -1103,56 +1090,40 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         case TaskTypeEnum.AtomicTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("AtomicTask_NoneSplitJoin", "AndJoin", container);
-                                return container;
+                                return GetSingleResourceShape("AtomicTask_NoneSplitJoin", "AndJoin", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("AtomicTask_NoneSplitJoin", "AndJoin", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("AtomicTask_NoneSplitJoin", "AndJoin", designerItem);
                             }
                         case TaskTypeEnum.CompositeTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("CompositeTask_NoneSplitJoin", "AndJoin", container);
-                                return container;
+                                return GetSingleResourceShape("CompositeTask_NoneSplitJoin", "AndJoin", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("CompositeTask_NoneSplitJoin", "AndJoin", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("CompositeTask_NoneSplitJoin", "AndJoin", designerItem);
                             }
                         case TaskTypeEnum.MultiAtomicTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
                                 // The multi-instance task types use the "_Multi" join shapes.
                                 // Their splits use the plain shapes.
-                                container = GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "AndJoin_Multi", container);
-                                return container;
+                                return GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "AndJoin_Multi", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("MultiAtomicTask_NoneSplitJoin", "AndJoin_Multi", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("MultiAtomicTask_NoneSplitJoin", "AndJoin_Multi", designerItem);
                             }
                         case TaskTypeEnum.MultiCompositeTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "AndJoin_Multi", container);
-                                return container;
+                                return GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "AndJoin_Multi", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("MultiCompositeTask_NoneSplitJoin", "AndJoin_Multi", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("MultiCompositeTask_NoneSplitJoin", "AndJoin_Multi", designerItem);
                             }
                         default:
                             break;
@@ -1164,54 +1135,38 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         case TaskTypeEnum.AtomicTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("AtomicTask_NoneSplitJoin", "OrJoin", container);
-                                return container;
+                                return GetSingleResourceShape("AtomicTask_NoneSplitJoin", "OrJoin", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("AtomicTask_NoneSplitJoin", "OrJoin", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("AtomicTask_NoneSplitJoin", "OrJoin", designerItem);
                             }
                         case TaskTypeEnum.CompositeTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("CompositeTask_NoneSplitJoin", "OrJoin", container);
-                                return container;
+                                return GetSingleResourceShape("CompositeTask_NoneSplitJoin", "OrJoin", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("CompositeTask_NoneSplitJoin", "OrJoin", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("CompositeTask_NoneSplitJoin", "OrJoin", designerItem);
                             }
                         case TaskTypeEnum.MultiAtomicTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "OrJoin_Multi", container);
-                                return container;
+                                return GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "OrJoin_Multi", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("MultiAtomicTask_NoneSplitJoin", "OrJoin_Multi", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("MultiAtomicTask_NoneSplitJoin", "OrJoin_Multi", designerItem);
                             }
                         case TaskTypeEnum.MultiCompositeTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "OrJoin_Multi", container);
-                                return container;
+                                return GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "OrJoin_Multi", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("MultiCompositeTask_NoneSplitJoin", "OrJoin_Multi", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("MultiCompositeTask_NoneSplitJoin", "OrJoin_Multi", designerItem);
                             }
                         default:
                             break;
@@ -1223,54 +1178,38 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         case TaskTypeEnum.AtomicTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("AtomicTask_NoneSplitJoin", "XorJoin", container);
-                                return container;
+                                return GetSingleResourceShape("AtomicTask_NoneSplitJoin", "XorJoin", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("AtomicTask_NoneSplitJoin", "XorJoin", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("AtomicTask_NoneSplitJoin", "XorJoin", designerItem);
                             }
                         case TaskTypeEnum.CompositeTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("CompositeTask_NoneSplitJoin", "XorJoin", container);
-                                return container;
+                                return GetSingleResourceShape("CompositeTask_NoneSplitJoin", "XorJoin", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("CompositeTask_NoneSplitJoin", "XorJoin", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("CompositeTask_NoneSplitJoin", "XorJoin", designerItem);
                             }
                         case TaskTypeEnum.MultiAtomicTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "XorJoin_Multi", container);
-                                return container;
+                                return GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "XorJoin_Multi", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("MultiAtomicTask_NoneSplitJoin", "XorJoin_Multi", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("MultiAtomicTask_NoneSplitJoin", "XorJoin_Multi", designerItem);
                             }
                         case TaskTypeEnum.MultiCompositeTask:
                             if (designerItem.SplitCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "XorJoin_Multi", container);
-                                return container;
+                                return GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "XorJoin_Multi", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_SplitResource("MultiCompositeTask_NoneSplitJoin", "XorJoin_Multi", designerItem);
-                                return container;
+                                return GetExisting_SplitResource("MultiCompositeTask_NoneSplitJoin", "XorJoin_Multi", designerItem);
                             }
                         default:
                             break;
@@ -1284,36 +1223,28 @@ namespace T_WPF_WorkFlowNets_MetroUI
                                 return this.FindResource("AtomicTask_NoneSplitJoin") as Path;
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = RemoveExisting_SplitResource("AtomicTask_NoneSplitJoin", designerItem);
-                                return container;
+                                return RemoveExisting_SplitResource("AtomicTask_NoneSplitJoin", designerItem);
                             }
                         case TaskTypeEnum.CompositeTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                                 return this.FindResource("CompositeTask_NoneSplitJoin") as Path;
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = RemoveExisting_SplitResource("CompositeTask_NoneSplitJoin", designerItem);
-                                return container;
+                                return RemoveExisting_SplitResource("CompositeTask_NoneSplitJoin", designerItem);
                             }
                         case TaskTypeEnum.MultiAtomicTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                                 return this.FindResource("MultiAtomicTask_NoneSplitJoin") as Path;
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = RemoveExisting_SplitResource("MultiAtomicTask_NoneSplitJoin", designerItem);
-                                return container;
+                                return RemoveExisting_SplitResource("MultiAtomicTask_NoneSplitJoin", designerItem);
                             }
                         case TaskTypeEnum.MultiCompositeTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                                 return this.FindResource("MultiCompositeTask_NoneSplitJoin") as Path;
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = RemoveExisting_SplitResource("MultiCompositeTask_NoneSplitJoin", designerItem);
-                                return container;
+                                return RemoveExisting_SplitResource("MultiCompositeTask_NoneSplitJoin", designerItem);
                             }
                         default:
                             break;
@@ -1325,54 +1256,38 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         case TaskTypeEnum.AtomicTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("AtomicTask_NoneSplitJoin", "AndSplit", container);
-                                return container;
+                                return GetSingleResourceShape("AtomicTask_NoneSplitJoin", "AndSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("AtomicTask_NoneSplitJoin", "AndSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("AtomicTask_NoneSplitJoin", "AndSplit", designerItem);
                             }
                         case TaskTypeEnum.CompositeTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("CompositeTask_NoneSplitJoin", "AndSplit", container);
-                                return container;
+                                return GetSingleResourceShape("CompositeTask_NoneSplitJoin", "AndSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("CompositeTask_NoneSplitJoin", "AndSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("CompositeTask_NoneSplitJoin", "AndSplit", designerItem);
                             }
                         case TaskTypeEnum.MultiAtomicTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "AndSplit", container);
-                                return container;
+                                return GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "AndSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("MultiAtomicTask_NoneSplitJoin", "AndSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("MultiAtomicTask_NoneSplitJoin", "AndSplit", designerItem);
                             }
                         case TaskTypeEnum.MultiCompositeTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "AndSplit", container);
-                                return container;
+                                return GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "AndSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("MultiCompositeTask_NoneSplitJoin", "AndSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("MultiCompositeTask_NoneSplitJoin", "AndSplit", designerItem);
                             }
                         default:
                             break;
@@ -1384,54 +1299,38 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         case TaskTypeEnum.AtomicTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("AtomicTask_NoneSplitJoin", "OrSplit", container);
-                                return container;
+                                return GetSingleResourceShape("AtomicTask_NoneSplitJoin", "OrSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("AtomicTask_NoneSplitJoin", "OrSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("AtomicTask_NoneSplitJoin", "OrSplit", designerItem);
                             }
                         case TaskTypeEnum.CompositeTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("CompositeTask_NoneSplitJoin", "OrSplit", container);
-                                return container;
+                                return GetSingleResourceShape("CompositeTask_NoneSplitJoin", "OrSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("CompositeTask_NoneSplitJoin", "OrSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("CompositeTask_NoneSplitJoin", "OrSplit", designerItem);
                             }
                         case TaskTypeEnum.MultiAtomicTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "OrSplit", container);
-                                return container;
+                                return GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "OrSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("MultiAtomicTask_NoneSplitJoin", "OrSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("MultiAtomicTask_NoneSplitJoin", "OrSplit", designerItem);
                             }
                         case TaskTypeEnum.MultiCompositeTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "OrSplit", container);
-                                return container;
+                                return GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "OrSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("MultiCompositeTask_NoneSplitJoin", "OrSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("MultiCompositeTask_NoneSplitJoin", "OrSplit", designerItem);
                             }
                         default:
                             break;
@@ -1443,54 +1342,38 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         case TaskTypeEnum.AtomicTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("AtomicTask_NoneSplitJoin", "XorSplit", container);
-                                return container;
+                                return GetSingleResourceShape("AtomicTask_NoneSplitJoin", "XorSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("AtomicTask_NoneSplitJoin", "XorSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("AtomicTask_NoneSplitJoin", "XorSplit", designerItem);
                             }
                         case TaskTypeEnum.CompositeTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("CompositeTask_NoneSplitJoin", "XorSplit", container);
-                                return container;
+                                return GetSingleResourceShape("CompositeTask_NoneSplitJoin", "XorSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("CompositeTask_NoneSplitJoin", "XorSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("CompositeTask_NoneSplitJoin", "XorSplit", designerItem);
                             }
                         case TaskTypeEnum.MultiAtomicTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "XorSplit", container);
-                                return container;
+                                return GetSingleResourceShape("MultiAtomicTask_NoneSplitJoin", "XorSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("MultiAtomicTask_NoneSplitJoin", "XorSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("MultiAtomicTask_NoneSplitJoin", "XorSplit", designerItem);
                             }
                         case TaskTypeEnum.MultiCompositeTask:
                             if (designerItem.JoinCode == SplitJoinType.NONE)
                             {
-                                Canvas container = new Canvas();
-                                container = GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "XorSplit", container);
-                                return container;
+                                return GetSingleResourceShape("MultiCompositeTask_NoneSplitJoin", "XorSplit", new Canvas());
                             }
                             else
                             {
-                                Canvas container = new Canvas();
-                                container = GetExisting_JoinResource("MultiCompositeTask_NoneSplitJoin", "XorSplit", designerItem);
-                                return container;
+                                return GetExisting_JoinResource("MultiCompositeTask_NoneSplitJoin", "XorSplit", designerItem);
                             }
                         default:
                             break;
@@ -2271,11 +2154,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
             else//there are already drawing
             {
                 XElement root = new XElement("WorkFlowNets");
-                IEnumerable<DesignerCanvas> arrSurface = ArrCanvas;
                 // All canvases are serialized under one root element, which has the same shape
                 // that Open_Executed reads.
-                XElement designercanvases = TokenSupport.SerializeDesignerCanvases(arrSurface);
-                root.Add(designercanvases);
+                root.Add(TokenSupport.SerializeDesignerCanvases(ArrCanvas));
                 SaveFile(root);
             }
         }
@@ -2284,7 +2165,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
         {
             SaveFileDialog dlg = new SaveFileDialog();
             dlg.Filter = "Files (*.xml)|*.xml|All Files (*.*)|*.*";
-            bool flagSave = true;
             // Nothing is written if the dialog is cancelled.
             if (dlg.ShowDialog() == true)
             {
@@ -2296,7 +2176,6 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 catch (Exception ex)
                 {
                     FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage(ex.Message, "Lỗi!", MessageBoxButton.OK);
-                    flagSave = false;
                 }
             }
         }
@@ -2333,8 +2212,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
                     using (XmlReader reader = XmlReader.Create(dlg.FileName, settings))
                     {
-                        XElement root = XElement.Load(reader);
-                        return root;
+                        return XElement.Load(reader);
                     }
                 }
                 catch (Exception ex)
@@ -2364,8 +2242,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
                         using (XmlReader reader = XmlReader.Create(new StringReader(xamlData), settings))
                         {
-                            XElement root = XElement.Load(reader);
-                            return root;
+                            return XElement.Load(reader);
                         }
                     }
                     catch (Exception ex)
@@ -2403,9 +2280,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 {
                     // First pass: create an empty canvas for every saved net, so that items and
                     // owner links in later passes can find any canvas by name.
-                    foreach (XElement designerCanvas in designCanvases)
+                    foreach (XElement designerCanvasXML in designCanvases)
                     {
-                        XElement designerCanvasXML = designerCanvas;
                         string name = (string)designerCanvasXML.Element("Name");
                         bool isPrimary;
                         // A canvas with no name, or an IsPrimary that is not a bool, abandons the file.
@@ -2432,9 +2308,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 // Second pass: add items to the canvas with the matching name, then link each
                 // sub-net to the item that owns it. Items must all exist before ownership is
                 // resolved, because an owner may be on another canvas.
-                foreach (var item in designCanvases)
+                foreach (XElement designerCanvasXML in designCanvases)
                 {
-                    XElement designerCanvasXML = item;
                     bool open = true;
                     //Design Item
                     IEnumerable<XElement> designerItems = designerCanvasXML.Elements("DesignerItems").Elements("DesignerItem");
@@ -2509,9 +2384,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
                 // Third pass: connections come after all items, because both connectors must
                 // already exist on the canvas.
-                foreach (var item in designCanvases)
+                foreach (XElement designerCanvasXML in designCanvases)
                 {
-                    XElement designerCanvasXML = item;
                     //Connection
                     IEnumerable<XElement> connectionXmlList = designerCanvasXML.Elements("Connections").Elements("Connection");
 
@@ -2745,8 +2619,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             switch (str)
             {
                 case "StartPoint":
-                    Path startPoint = new Path();
-                    startPoint = this.FindResource(str) as Path;
+                    Path startPoint = this.FindResource(str) as Path;
                     if (startPoint != null)
                     {
                         DesignerItem designerItem = new DesignerItem();
@@ -2787,8 +2660,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     }
                     break;
                 case "StopPoint":
-                    Path StopPoint = new Path();
-                    StopPoint = this.FindResource(str) as Path;
+                    Path StopPoint = this.FindResource(str) as Path;
                     if (StopPoint != null)
                     {
                         DesignerItem designerItem = new DesignerItem();

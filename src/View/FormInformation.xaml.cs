@@ -44,12 +44,10 @@ namespace T_WPF_WorkFlowNets_MetroUI.View
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            string str = txtTimeMax.Text;
             int intmax;
-            bool isint = int.TryParse(str, out intmax);
-            string str1 = txtTimeMin.Text;
+            bool isint = int.TryParse(txtTimeMax.Text, out intmax);
             int intmin;
-            bool isint1 = int.TryParse(str1, out intmin);
+            bool isint1 = int.TryParse(txtTimeMin.Text, out intmin);
             // Both parses must succeed before the range check, since a failed TryParse leaves its
             // value at 0.
             if (isint == true && isint1 == true)

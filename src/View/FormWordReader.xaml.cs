@@ -34,8 +34,7 @@ namespace T_WPF_WorkFlowNets_MetroUI.View
                 wordApp.WindowState = Microsoft.Office.Interop.Word.WdWindowState.wdWindowStateMinimize;
                 var wordDoc = wordApp.ActiveDocument;
                 wordDoc.SaveAs(xpsFilename, Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatXPS);
-                var result = new XpsDocument(xpsFilename, FileAccess.Read);
-                return result;
+                return new XpsDocument(xpsFilename, FileAccess.Read);
             }
             catch (Exception ex)
             {
