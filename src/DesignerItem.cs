@@ -944,7 +944,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             };
         }
         #endregion Constructor & Methods
-        #region Prensenter
+        #region Presenter
         private void ShowMes(string mes, string title)
         {
             // MessageBox needs an STA thread, so the apartment state must be set before Start.

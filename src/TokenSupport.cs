@@ -23,12 +23,12 @@ namespace T_WPF_WorkFlowNets_MetroUI
     {
         #region Variable
         public static event EventHandler<TokenRunEventArgs> RaiseEvent;
-        internal static bool runingFlag = false;
+        internal static bool runningFlag = false;
         private static HashSet<DesignerCanvas> table = new HashSet<DesignerCanvas>();
         internal static DispatcherTimer timer;
         internal static int countTimer = 0;
         internal static int secondWait = 2;
-        internal static int originDeplay = 0;
+        internal static int originDelay = 0;
         internal static bool flagAuto = false;
         internal static TabControl controlAuto;
         internal static List<DesignerCanvas> arrCanvasAuto;
@@ -45,7 +45,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         private static string stylePathAlert = "alertStylePath";
         private static string iconResource = "resource3";
         private static string stylePathResource = "resource3StylePath";
-        private static string iconDoucment = "document1";
+        private static string iconDocument = "document1";
         private static string stylePathDocument = "document1StylePath";
         private static string toolTipNext = "Click vào đây để chuyển qua Task kế tiếp.";
         private static string toolTipSub = "Click vào đây để vào sơ đồ con của Task này.";
@@ -63,7 +63,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             int count = table.Count - 1;
             string Question = string.Empty;
             string QuestionToken = string.Empty;
-            runingFlag = false;
+            runningFlag = false;
             if (table.ElementAt(count).HsCollection.Count != 0)
             {
                 foreach (var a in table.ElementAt(count).HsCollection)
@@ -82,7 +82,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             {
                 foreach (var item in table.ElementAt(count).HsPlace)
                 {
-                    QuestionToken += "- " + TokenSupport.GetDesginerItemInOut(item, true)[0].TaskName + " --> Token\n";
+                    QuestionToken += "- " + TokenSupport.GetDesignerItemInOut(item, true)[0].TaskName + " --> Token\n";
                 }
             }
             // The run has ended: WorkFlowTabControl enables editing again.
@@ -155,7 +155,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         internal static void CheckAllowSub(DesignerItem current)
         {
-            List<DesignerItem> incoming = GetDesginerItemInOut(current, true);
+            List<DesignerItem> incoming = GetDesignerItemInOut(current, true);
             if (current.JoinCode == SplitJoinType.NONE)
             {
 
@@ -174,8 +174,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 int tmp;
                 if (current.JoinCode == SplitJoinType.AND)
                 {
-                    num = TokenSupport.CountActiveTask(TokenSupport.GetDesginerItemInOut(current, true), true);
-                    tmp = num + TokenSupport.CountActiveTask(TokenSupport.GetDesginerItemInOut(current, true), false);
+                    num = TokenSupport.CountActiveTask(TokenSupport.GetDesignerItemInOut(current, true), true);
+                    tmp = num + TokenSupport.CountActiveTask(TokenSupport.GetDesignerItemInOut(current, true), false);
                     if (num != 0 && num == tmp)
                     {
                         TokenSupport.SetVisibilityBtnInDesignerItem(current, Visibility.Visible, btnDieuKhien.btnSubNet);
@@ -187,7 +187,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 }
                 else if (current.JoinCode == SplitJoinType.OR)
                 {
-                    num = TokenSupport.CountActiveTask(TokenSupport.GetDesginerItemInOut(current, true), true);
+                    num = TokenSupport.CountActiveTask(TokenSupport.GetDesignerItemInOut(current, true), true);
                     if (num > 0)
                     {
                         TokenSupport.SetVisibilityBtnInDesignerItem(current, Visibility.Visible, btnDieuKhien.btnSubNet);
@@ -195,8 +195,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 }
                 else
                 {
-                    num = TokenSupport.CountActiveTask(TokenSupport.GetDesginerItemInOut(current, true), true);
-                    tmp = num + TokenSupport.CountActiveTask(TokenSupport.GetDesginerItemInOut(current, true), false);
+                    num = TokenSupport.CountActiveTask(TokenSupport.GetDesignerItemInOut(current, true), true);
+                    tmp = num + TokenSupport.CountActiveTask(TokenSupport.GetDesignerItemInOut(current, true), false);
                     if (num > 0 && num != tmp)
                     {
                         TokenSupport.SetVisibilityBtnInDesignerItem(current, Visibility.Visible, btnDieuKhien.btnSubNet);
@@ -221,11 +221,11 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 List<DesignerItem> item;
                 if (orient == ConnectorOrientation.Left)
                 {
-                    item = GetDesginerItemInOut(current, true);
+                    item = GetDesignerItemInOut(current, true);
                 }
                 else
                 {
-                    item = GetDesginerItemInOut(current, false);
+                    item = GetDesignerItemInOut(current, false);
                 }
                 SetActive(item, state);
             }
@@ -242,11 +242,11 @@ namespace T_WPF_WorkFlowNets_MetroUI
             int count = 0;
             if (orient == ConnectorOrientation.Right)
             {
-                item = GetDesginerItemInOut(current, false);
+                item = GetDesignerItemInOut(current, false);
             }
             else
             {
-                item = GetDesginerItemInOut(current, true);
+                item = GetDesignerItemInOut(current, true);
             }
             foreach (var a in item)
             {
@@ -273,7 +273,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         internal static List<Connection> GetPathGeometrys(TaskTypeEnum type, bool inComing, DesignerCanvas canvas)
         {
-            var item = TokenSupport.GetDesigerItem(canvas, type);
+            var item = TokenSupport.GetDesignerItem(canvas, type);
             List<Connector> lst = item.GetConnectors();
             foreach (Connector con in lst)
             {
@@ -297,7 +297,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return null;
         }
 
-        internal static DesignerItem GetDesigerItem(Connection con, bool inComing, DesignerCanvas canvas)
+        internal static DesignerItem GetDesignerItem(Connection con, bool inComing, DesignerCanvas canvas)
         {
             foreach (var a in canvas.Children)
             {
@@ -320,7 +320,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return null;
         }
 
-        internal static DesignerItem GetDesigerItem(DesignerCanvas canvas, String name)
+        internal static DesignerItem GetDesignerItem(DesignerCanvas canvas, String name)
         {
 
             foreach (var a in canvas.Children)
@@ -337,7 +337,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return null;
         }
 
-        internal static DesignerItem GetDesigerItem(DesignerCanvas canvas, Guid id)
+        internal static DesignerItem GetDesignerItem(DesignerCanvas canvas, Guid id)
         {
             foreach (var a in canvas.Children)
             {
@@ -353,7 +353,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return null;
         }
 
-        internal static DesignerItem GetDesigerItem(DesignerCanvas canvas, TaskTypeEnum type)
+        internal static DesignerItem GetDesignerItem(DesignerCanvas canvas, TaskTypeEnum type)
         {
             foreach (var a in canvas.Children)
             {
@@ -974,18 +974,18 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return true;
         }
 
-        private static bool is14CompositeOrplit(DesignerItem item)
+        private static bool is14CompositeOrSplit(DesignerItem item)
         {
             return item.SplitCode == SplitJoinType.OR
                 && item.JoinCode == SplitJoinType.NONE
                 && item.TaskType == TaskTypeEnum.CompositeTask;
         }
 
-        private static bool is14CompositeOrplit(List<DesignerItem> item)
+        private static bool is14CompositeOrSplit(List<DesignerItem> item)
         {
             foreach (DesignerItem a in item)
             {
-                if (!is14CompositeOrplit(a))
+                if (!is14CompositeOrSplit(a))
                 {
                     return false;
                 }
@@ -1628,7 +1628,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             subTask.Template = diCanvas.FindResource(iconSub) as ControlTemplate;
             resourceTask.Template = diCanvas.FindResource(iconResource) as ControlTemplate;
             alert.Template = diCanvas.FindResource(iconAlert) as ControlTemplate;
-            btnDocument.Template = diCanvas.FindResource(iconDoucment) as ControlTemplate;
+            btnDocument.Template = diCanvas.FindResource(iconDocument) as ControlTemplate;
 
             // get icon
             Path arrow = diCanvas.FindResource(stylePathNextTask) as Path;
@@ -1827,19 +1827,19 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
                 if (current.TaskType == TaskTypeEnum.StartPoint)
                 {
-                    runingFlag = true;
+                    runningFlag = true;
                     canvas.HsCollection = new HashSet<UIElement>();
                     canvas.HsPlace = new HashSet<DesignerItem>();
                     table.Add(canvas);
-                    SetActive(GetDesginerItemInOut(current, false), true);
+                    SetActive(GetDesignerItemInOut(current, false), true);
                 }
-                else if (GetDesginerItemInOut(current, false)[0].TaskType == TaskTypeEnum.StopPoint)
+                else if (GetDesignerItemInOut(current, false)[0].TaskType == TaskTypeEnum.StopPoint)
                 {
                     //task ngay sau chi co mot cho di toi stopPoint;
                     //xet trường hợp ở sau task có thể là condition mà condition khuyên đi tiếp điều kiện phía saun nữa
-                    if (is1Place(GetDesginerItemInOut(current, true)))
+                    if (is1Place(GetDesignerItemInOut(current, true)))
                     {
-                        SetActive(GetDesginerItemInOut(current, true), false);//han che mo ta cac connection co cung phia source
+                        SetActive(GetDesignerItemInOut(current, true), false);//han che mo ta cac connection co cung phia source
                     }
                     if (current.SplitCode == SplitJoinType.NONE)
                     {
@@ -1849,14 +1849,14 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     {
                         //task ngay truoc co kha nhieu cho di ra;
                         SetActive(current, false);
-                        List<DesignerItem> lstSink = GetDesginerItemInOut(current, false);
+                        List<DesignerItem> lstSink = GetDesignerItemInOut(current, false);
                         if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                         {
                             foreach (DesignerItem temp in lstSink)
                             {
                                 SetActive(temp, true);
-                                SetActive(GetDesginerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
-                                if (temp.TaskType == TaskTypeEnum.StopPoint || GetDesginerItemInOut(temp, false)[0].JoinCode == SplitJoinType.NONE)
+                                SetActive(GetDesignerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
+                                if (temp.TaskType == TaskTypeEnum.StopPoint || GetDesignerItemInOut(temp, false)[0].JoinCode == SplitJoinType.NONE)
                                 {
 
                                 }
@@ -1880,13 +1880,13 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     }
                     else
                     {
-                        SetVisibilityBtnInDesignerItemNoCollection(GetDesginerItemInOut(current, false)[0], Visibility.Visible, btnDieuKhien.btnCallBack);
+                        SetVisibilityBtnInDesignerItemNoCollection(GetDesignerItemInOut(current, false)[0], Visibility.Visible, btnDieuKhien.btnCallBack);
                         if (flagAuto)
                         {
                             int count = table.Count - 1;
                             if (table.ElementAt(count).HsCollection.Count != 0)
                             {
-                                TokenSupport.countTimer = TokenSupport.originDeplay;
+                                TokenSupport.countTimer = TokenSupport.originDelay;
                                 TokenSupport.timer.Stop();
                                 TokenSupport.timer.IsEnabled = false;
                                 CallItemAuto(table.ElementAt(count).HsCollection, TokenSupport.arrCanvasAuto, TokenSupport.controlAuto);
@@ -1906,8 +1906,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 }
                 else if (current.JoinCode == SplitJoinType.NONE && current.SplitCode == SplitJoinType.NONE)
                 {
-                    var nextToken = GetDesginerItemInOut(current, false)[0];
-                    var preToken = GetDesginerItemInOut(current, true)[0];
+                    var nextToken = GetDesignerItemInOut(current, false)[0];
+                    var preToken = GetDesignerItemInOut(current, true)[0];
                     SetActive(current, false);
                     if (preToken.TaskType == TaskTypeEnum.Condition)
                     {
@@ -1921,22 +1921,22 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     }
                     else
                     {
-                        SetActive(GetDesginerItemInOut(current, false), true);
+                        SetActive(GetDesignerItemInOut(current, false), true);
                     }
                 }
                 else if (current.JoinCode == SplitJoinType.NONE && current.SplitCode != SplitJoinType.NONE)
                 {
-                    var preToken = GetDesginerItemInOut(current, true)[0];
+                    var preToken = GetDesignerItemInOut(current, true)[0];
                     SetActive(preToken, false);
                     SetActive(current, false);
-                    List<DesignerItem> lstSink = GetDesginerItemInOut(current, false);
+                    List<DesignerItem> lstSink = GetDesignerItemInOut(current, false);
                     if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                     {
                         foreach (DesignerItem temp in lstSink)
                         {
                             SetActive(temp, true);
-                            SetActive(GetDesginerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
-                            if (GetDesginerItemInOut(temp, false)[0].JoinCode == SplitJoinType.NONE)
+                            SetActive(GetDesignerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
+                            if (GetDesignerItemInOut(temp, false)[0].JoinCode == SplitJoinType.NONE)
                             {
 
                             }
@@ -1955,9 +1955,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 {
 
                     SetActive(current, false);
-                    SetActive(GetDesginerItemInOut(current, true), false);
-                    SetActive(GetDesginerItemInOut(current, false), true);
-                    List<DesignerItem> lstSink = GetDesginerItemInOut(current, false);
+                    SetActive(GetDesignerItemInOut(current, true), false);
+                    SetActive(GetDesignerItemInOut(current, false), true);
+                    List<DesignerItem> lstSink = GetDesignerItemInOut(current, false);
                     foreach (var x in lstSink)
                     {
                         if (x.TaskType == TaskTypeEnum.Condition)
@@ -1969,14 +1969,14 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 else
                 {
                     SetActive(current, false);
-                    SetActive(GetDesginerItemInOut(current, true), false);//han che mo ta cac connection co cung phia source
-                    List<DesignerItem> lstSink = GetDesginerItemInOut(current, false);
+                    SetActive(GetDesignerItemInOut(current, true), false);//han che mo ta cac connection co cung phia source
+                    List<DesignerItem> lstSink = GetDesignerItemInOut(current, false);
                     if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                     {
                         foreach (DesignerItem temp in lstSink)
                         {
                             SetActive(temp, true);
-                            SetActive(GetDesginerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
+                            SetActive(GetDesignerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
                         }
                     }
                     else//XOR/OR
@@ -1987,7 +1987,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             }
         }
 
-        internal static void ExecuteconnectionCurrent(Connection con, bool autoOrHand)
+        internal static void ExecuteConnectionCurrent(Connection con, bool autoOrHand)
         {
             DesignerItem item1 = con.Source.ParentDesignerItem;
             DesignerItem item2 = con.Sink.ParentDesignerItem;
@@ -1995,13 +1995,13 @@ namespace T_WPF_WorkFlowNets_MetroUI
             {
                 SetActive(con, false);
                 SetActive(item2, true);
-                SetActive(GetDesginerItemInOut(item2, false), true);
+                SetActive(GetDesignerItemInOut(item2, false), true);
             }
             else
             {
                 SetActive(item2, true);
                 SetActive(GetConnectionInOut(item1, false), false);
-                SetActive(GetDesginerItemInOut(item2, false), true);
+                SetActive(GetDesignerItemInOut(item2, false), true);
             }
             if (isStopPoint(item2))
             {
@@ -2018,7 +2018,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         int count = table.Count - 1;
                         if (table.ElementAt(count).HsCollection.Count != 0)
                         {
-                            TokenSupport.countTimer = TokenSupport.originDeplay;
+                            TokenSupport.countTimer = TokenSupport.originDelay;
                             TokenSupport.timer.Stop();
                             TokenSupport.timer.IsEnabled = false;
                             CallItemAuto(table.ElementAt(count).HsCollection, TokenSupport.arrCanvasAuto, TokenSupport.controlAuto);
@@ -2040,13 +2040,13 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         internal static void ProcessAfterTaskCurrent(DesignerItem current)
         {
-            DesignerItem nextTask = GetDesginerItemInOut(current, false)[0];
+            DesignerItem nextTask = GetDesignerItemInOut(current, false)[0];
             if (nextTask.FlagRunSub)
             {
                 if (nextTask.JoinCode != SplitJoinType.NONE)
                 {
-                    int numOfActive = TokenSupport.CountActiveTask(TokenSupport.GetDesginerItemInOut(nextTask, true), true);
-                    int tmp = numOfActive + TokenSupport.CountActiveTask(TokenSupport.GetDesginerItemInOut(nextTask, true), false);
+                    int numOfActive = TokenSupport.CountActiveTask(TokenSupport.GetDesignerItemInOut(nextTask, true), true);
+                    int tmp = numOfActive + TokenSupport.CountActiveTask(TokenSupport.GetDesignerItemInOut(nextTask, true), false);
 
                     if (nextTask.JoinCode == SplitJoinType.AND)
                     {
@@ -2181,7 +2181,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             {
                 TokenSupport.timer.Stop();
             }
-            TokenSupport.countTimer = TokenSupport.originDeplay;
+            TokenSupport.countTimer = TokenSupport.originDelay;
         }
 
         private static int RandomTime(DesignerItem item)
@@ -2191,7 +2191,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return r.Next(2, item.TimeMaxCount);
         }
 
-        private static int RanDomIndex(HashSet<UIElement> hashSet)
+        private static int RandomIndex(HashSet<UIElement> hashSet)
         {
             Random r = new Random();
             return r.Next(0, hashSet.Count);
@@ -2210,7 +2210,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         internal static void CallItemAuto(HashSet<UIElement> hs, List<DesignerCanvas> arrCanvas, TabControl control)
         {
-            UIElement item = hs.ElementAt(RanDomIndex(hs));
+            UIElement item = hs.ElementAt(RandomIndex(hs));
             if (item is DesignerItem)
             {
                 DesignerItem designerItem = item as DesignerItem;
@@ -2219,11 +2219,11 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     && designerItem.RefCanvas != null)
                 {
                     designerItem.RefCanvas.FlagRan = true;
-                    SetActive(GetDesginerItemInOut(designerItem, true), false);
+                    SetActive(GetDesignerItemInOut(designerItem, true), false);
                     designerItem.FlagRunSub = false;
                     designerItem.FlagBtnSub = false;
                     control.SelectedIndex = index;
-                    DesignerItem StartPoint = GetDesigerItem(arrCanvas[index], TaskTypeEnum.StartPoint);
+                    DesignerItem StartPoint = GetDesignerItem(arrCanvas[index], TaskTypeEnum.StartPoint);
                     ExecuteTaskCurrent(StartPoint, arrCanvas, control);
                 }
                 else
@@ -2234,19 +2234,19 @@ namespace T_WPF_WorkFlowNets_MetroUI
             }
             else
             {
-                ExecuteconnectionCurrent(item as Connection, true);
+                ExecuteConnectionCurrent(item as Connection, true);
                 timer.Start();
             }
 
         }
-        internal static void StartTimer(int deplay)
+        internal static void StartTimer(int delay)
         {
             if (flagAuto)
             {
                 timer = new DispatcherTimer();
                 timer.Interval = new TimeSpan(0, 0, 1);
-                countTimer = deplay;
-                originDeplay = deplay;
+                countTimer = delay;
+                originDelay = delay;
                 timer.Start();
                 timer.Tick += timer_Tick;
             }
@@ -2256,7 +2256,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         {
             if (flagAuto)
             {
-                if (runingFlag)
+                if (runningFlag)
                 {
                     countTimer--;
                     if (countTimer == 0)
@@ -2266,7 +2266,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                             int count = table.Count - 1;
                             if (table.ElementAt(count).HsCollection.Count != 0)
                             {
-                                TokenSupport.countTimer = TokenSupport.originDeplay;
+                                TokenSupport.countTimer = TokenSupport.originDelay;
                                 TokenSupport.timer.Stop();
                                 TokenSupport.timer.IsEnabled = false;
                                 CallItemAuto(table.ElementAt(count).HsCollection, TokenSupport.arrCanvasAuto, TokenSupport.controlAuto);
@@ -2275,7 +2275,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                             {
                                 timer.Stop();
                                 timer.IsEnabled = false;
-                                runingFlag = false;
+                                runningFlag = false;
                                 FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage(errorMsg, titleErrorMsg, MessageBoxButton.OK);
                             }
                         }
@@ -2328,8 +2328,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         private static bool CheckLawItem(DesignerItem current)
         {
-            List<DesignerItem> outgoing = GetDesginerItemInOut(current, false);
-            List<DesignerItem> incoming = GetDesginerItemInOut(current, true);
+            List<DesignerItem> outgoing = GetDesignerItemInOut(current, false);
+            List<DesignerItem> incoming = GetDesignerItemInOut(current, true);
             if (current.TaskType == TaskTypeEnum.Condition)
             {
                 if (incoming[0].TaskType == TaskTypeEnum.StartPoint)
@@ -2766,7 +2766,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return false;
         }
 
-        private static void CopyDesignerCanavs(DesignerCanvas canvas, DesignerItem item)
+        private static void CopyDesignerCanvas(DesignerCanvas canvas, DesignerItem item)
         {
             DesignerCanvas newCanvasTmp = new DesignerCanvas();
             hashSetCanvas.Add(newCanvasTmp);
@@ -2777,14 +2777,14 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     DesignerItem di = a as DesignerItem;
                     if (di.RefCanvas != null)
                     {
-                        CopyDesignerCanavs(di.RefCanvas, di);
+                        CopyDesignerCanvas(di.RefCanvas, di);
                     }
                 }
             }
 
         }
 
-        private static void CopyDesignerCanavs(DesignerCanvas canvasOrig, ref DesignerCanvas canvasDes)
+        private static void CopyDesignerCanvas(DesignerCanvas canvasOrig, ref DesignerCanvas canvasDes)
         {
 
         }
@@ -2888,27 +2888,27 @@ btnDieuKhien btn)
             }
         }
 
-        internal static void SetActiveClearColor(DesignerItem current, bool state, bool inComeing, bool DesignerItemOrConnection)
+        internal static void SetActiveClearColor(DesignerItem current, bool state, bool inComing, bool DesignerItemOrConnection)
         {
             if (DesignerItemOrConnection)
             {
-                SetActiveClearColor(GetDesginerItemInOut(current, inComeing), state);
+                SetActiveClearColor(GetDesignerItemInOut(current, inComing), state);
             }
             else
             {
-                List<Connection> item = GetConnectionInOut(current, inComeing);
+                List<Connection> item = GetConnectionInOut(current, inComing);
                 TokenSupport.SetActive(item, state);
             }
         }
 
-        public static List<DesignerItem> GetDesginerItemInOut(DesignerItem item, bool inComeing)
+        public static List<DesignerItem> GetDesignerItemInOut(DesignerItem item, bool inComing)
         {
             List<DesignerItem> lst = new List<DesignerItem>();
-            List<Connection> lstCons = GetConnectionInOut(item, inComeing);
+            List<Connection> lstCons = GetConnectionInOut(item, inComing);
 
             foreach (Connection con in lstCons)
             {
-                if (inComeing)
+                if (inComing)
                 {
                     lst.Add(con.Source.ParentDesignerItem);
                 }
@@ -2919,7 +2919,7 @@ btnDieuKhien btn)
             }
             return lst;
         }
-        public static List<Connection> GetConnectionInOut(DesignerItem item, bool inComeing)
+        public static List<Connection> GetConnectionInOut(DesignerItem item, bool inComing)
         {
             List<Connection> lstCons = new List<Connection>();
             List<Connector> lst = item.GetConnectors();
@@ -2928,7 +2928,7 @@ btnDieuKhien btn)
             {
                 foreach (Connection a in con.Connections)
                 {
-                    if (inComeing)
+                    if (inComing)
                     {
                         if (a.Sink == con)
                         {

@@ -312,7 +312,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
                 // Execution starts at the primary net's start point, which is always arrCanvas[0].
                 arrCanvas[0].Focus();
-                DesignerItem startPoint = TokenSupport.GetDesigerItem(arrCanvas[0], TaskTypeEnum.StartPoint);
+                DesignerItem startPoint = TokenSupport.GetDesignerItem(arrCanvas[0], TaskTypeEnum.StartPoint);
                 (control.Items[0] as TabItem).Focus();
 
                 TokenSupport.ExecuteTaskCurrent(startPoint, arrCanvas, control);
@@ -389,7 +389,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             // The composite item and its linked item are deactivated before control passes to the
             // sub-net.
             TokenSupport.SetActive(selectedItem, false);
-            TokenSupport.SetActive(TokenSupport.GetDesginerItemInOut(selectedItem, true), false);
+            TokenSupport.SetActive(TokenSupport.GetDesignerItemInOut(selectedItem, true), false);
             int baby = arrCanvas.IndexOf(selectedItem.RefCanvas);
             if (selectedItem.RefCanvas != null)//There are exists subnet.
             {
@@ -398,7 +398,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 selectedItem.FlagRunSub = false;
 
                 control.SelectedIndex = baby;
-                DesignerItem subStart = TokenSupport.GetDesigerItem(arrCanvas[baby], TaskTypeEnum.StartPoint);
+                DesignerItem subStart = TokenSupport.GetDesignerItem(arrCanvas[baby], TaskTypeEnum.StartPoint);
                 // The sub-net is marked as run before execution starts in it.
                 arrCanvas[baby].FlagRan = true;
                 TokenSupport.ExecuteTaskCurrent(subStart, arrCanvas, control);
@@ -444,7 +444,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             Connection selectedItem = e.Source as Connection;
             if(selectedItem!=null)
             {
-                TokenSupport.ExecuteconnectionCurrent(selectedItem, false);
+                TokenSupport.ExecuteConnectionCurrent(selectedItem, false);
             }
         }
 
@@ -525,7 +525,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 WorkFlowTabControl.Executing = true;
                 TabControl control = this.FindName("drawingTab") as TabControl;
 
-                DesignerItem startPoint = TokenSupport.GetDesigerItem(arrCanvas[0], TaskTypeEnum.StartPoint);
+                DesignerItem startPoint = TokenSupport.GetDesignerItem(arrCanvas[0], TaskTypeEnum.StartPoint);
                 arrCanvas[0].Focus();
                 (control.Items[0] as TabItem).Focus();
                 TokenSupport.CallStart(startPoint, arrCanvas, control);
@@ -2623,7 +2623,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     if (startPoint != null)
                     {
                         DesignerItem designerItem = new DesignerItem();
-                        Point deafult = new Point(100, 250);
+                        Point position = new Point(100, 250);
 
                         designerItem.Width = 40;
                         designerItem.Height = 40;
@@ -2650,8 +2650,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         containerCanvas.Children.Add(startPoint);
                         containerCanvas.Children.Add(txtName);
                         designerItem.Content = containerCanvas;
-                        Canvas.SetLeft(designerItem, deafult.X);
-                        Canvas.SetTop(designerItem, deafult.Y);
+                        Canvas.SetLeft(designerItem, position.X);
+                        Canvas.SetTop(designerItem, position.Y);
                         // The new item's z-index is the current child count, which places it above
                         // existing children.
                         Canvas.SetZIndex(designerItem, canvas.Children.Count);
@@ -2664,7 +2664,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     if (StopPoint != null)
                     {
                         DesignerItem designerItem = new DesignerItem();
-                        Point deafult = new Point(800, 250);
+                        Point position = new Point(800, 250);
 
                         designerItem.Width = 40;
                         designerItem.Height = 40;
@@ -2718,8 +2718,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         // this stop point.
                         btnCallBack.Visibility = System.Windows.Visibility.Hidden;//To Ensure that Callbackbutton will not anychange.
 
-                        Canvas.SetLeft(designerItem, deafult.X);
-                        Canvas.SetTop(designerItem, deafult.Y);
+                        Canvas.SetLeft(designerItem, position.X);
+                        Canvas.SetTop(designerItem, position.Y);
                         Canvas.SetZIndex(designerItem, canvas.Children.Count);
                         canvas.Children.Add(designerItem);
                         canvas.SetConnectorDecoratorTemplate(designerItem);
