@@ -248,14 +248,13 @@ namespace T_WPF_WorkFlowNets_MetroUI
             }
         }
         /// <summary>
-        /// Copies the handler once would be the usual guard; here the event is read twice, and the
-        /// parameter carries any property name, not only TaskName.
+        /// Copies the handler once would be the usual guard; here the event is read twice.
         /// </summary>
-        private void OnPropertyChanged(string taskName)
+        private void OnPropertyChanged(string propertyName)
         {
             if (PropertyChanged != null)
             {
-                PropertyChanged(this, new PropertyChangedEventArgs(taskName));
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
@@ -608,7 +607,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
         {
             // A new tooltip is built on every hover so it always shows the current values.
             System.Windows.Controls.ToolTip tl = new System.Windows.Controls.ToolTip();
-            string temp = RefCanvas != null ? RefCanvas.Name : string.Empty;
+            string refCanvasName = RefCanvas != null ? RefCanvas.Name : string.Empty;
             tl.Content = "Incoming: " + Incoming.ToString() + ", Outgoing: " + Outgoing.ToString() + "\n" +
                          "TaskName: " + TaskName + "\n" +
                          "ResoucePath: " + ResourcePath + "\n" +
@@ -617,7 +616,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                          "Join Code: " + JoinCode + "\n" +
                          "Base64 Encoded: " + !string.IsNullOrEmpty(EncodeBase64) + "\n" +
                          "Origin FileType: " + OriginFileType + "\n" +
-                         "[RefCanvas Name]: " + temp + "\n" +
+                         "[RefCanvas Name]: " + refCanvasName + "\n" +
                          "Size: " + Width + ", " + Height + "\n" +
                          "TimeMax: " + TimeMax + "\n" +
                          "TimeMin: " + timeMin + "\n" +

@@ -102,54 +102,54 @@ namespace T_WPF_WorkFlowNets_MetroUI
             }
         }
 
-        internal static void SetActive(DesignerItem a, bool active)
+        internal static void SetActive(DesignerItem item, bool active)
         {
             if (active)
             {
-                if (is1Place(a))
+                if (is1Place(item))
                 {
-                    TokenSupport.SetVisibilityTokenInDesignerItem(a, Visibility.Visible, btnDieuKhien.Token);
+                    TokenSupport.SetVisibilityTokenInDesignerItem(item, Visibility.Visible, btnDieuKhien.Token);
                 }
                 else
                 {
-                    TokenSupport.SetVisibilityBtnInDesignerItem(a, Visibility.Visible, btnDieuKhien.btnStart);
-                    if (a.RefCanvas != null)
+                    TokenSupport.SetVisibilityBtnInDesignerItem(item, Visibility.Visible, btnDieuKhien.btnStart);
+                    if (item.RefCanvas != null)
                     {
-                        TokenSupport.SetVisibilityBtnInDesignerItem(a, Visibility.Visible, btnDieuKhien.btnSubNet);
+                        TokenSupport.SetVisibilityBtnInDesignerItem(item, Visibility.Visible, btnDieuKhien.btnSubNet);
                     }
                 }
             }
             else
             {
-                if (is1Place(a))
+                if (is1Place(item))
                 {
-                    TokenSupport.SetVisibilityTokenInDesignerItem(a, Visibility.Hidden, btnDieuKhien.Token);
+                    TokenSupport.SetVisibilityTokenInDesignerItem(item, Visibility.Hidden, btnDieuKhien.Token);
                 }
                 else
                 {
-                    TokenSupport.SetVisibilityBtnInDesignerItem(a, Visibility.Hidden, btnDieuKhien.btnStart);
-                    TokenSupport.SetVisibilityBtnInDesignerItem(a, Visibility.Hidden, btnDieuKhien.btnSubNet);
+                    TokenSupport.SetVisibilityBtnInDesignerItem(item, Visibility.Hidden, btnDieuKhien.btnStart);
+                    TokenSupport.SetVisibilityBtnInDesignerItem(item, Visibility.Hidden, btnDieuKhien.btnSubNet);
                 }
             }
         }
 
-        internal static void SetActive(List<DesignerItem> a, bool active)
+        internal static void SetActive(List<DesignerItem> items, bool active)
         {
-            foreach (DesignerItem item in a)
+            foreach (DesignerItem item in items)
             {
                 TokenSupport.SetActive(item, active);
             }
         }
 
-        internal static void SetActive(Connection a, bool state)
+        internal static void SetActive(Connection connection, bool state)
         {
             if (state)
             {
-                TokenSupport.SetVisibilityBtnInConnection(a, Visibility.Visible);
+                TokenSupport.SetVisibilityBtnInConnection(connection, Visibility.Visible);
             }
             else
             {
-                TokenSupport.SetVisibilityBtnInConnection(a, Visibility.Hidden);
+                TokenSupport.SetVisibilityBtnInConnection(connection, Visibility.Hidden);
             }
         }
 
@@ -421,7 +421,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return returnLst;
         }
 
-        internal static List<Connector> GetConnectorOfDesignerItem2(DesignerItem item, bool left)
+        internal static List<Connector> GetConnectorOfDesignerItem(DesignerItem item, bool left)
         {
             List<Connector> lst = item.GetConnectors();
             List<Connector> returnLst = new List<Connector>();
@@ -1459,7 +1459,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
             // get icon
             Path arrow = diCanvas.FindResource(stylePathNextTask) as Path;
-            Path stopShape = diCanvas.FindResource(stylePathSub) as Path;
+            Path subPath = diCanvas.FindResource(stylePathSub) as Path;
             Path resourcePath = diCanvas.FindResource(stylePathResource) as Path;
             Path alertPath = diCanvas.FindResource(stylePathAlert) as Path;
 
@@ -1467,9 +1467,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
             Canvas.SetLeft(arrow, -13);
             Canvas.SetTop(arrow, -3);
 
-            Debug.Assert(stopShape != null, "stopShape != null");
-            Canvas.SetLeft(stopShape, -15);
-            Canvas.SetTop(stopShape, -5);
+            Debug.Assert(subPath != null, "subPath != null");
+            Canvas.SetLeft(subPath, -15);
+            Canvas.SetTop(subPath, -5);
 
             Debug.Assert(resourcePath != null, "iconResource != null");
             //set toa do cho button Resource
@@ -1483,7 +1483,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
             // canvas chua icon sub
             Canvas canvasSub = new Canvas();
-            canvasSub.Children.Add(stopShape);
+            canvasSub.Children.Add(subPath);
 
             Canvas canvasResource = new Canvas();
             canvasResource.Children.Add(resourcePath);
@@ -1520,8 +1520,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
             if (selectItem.JoinCode == SplitJoinType.NONE || (selectItem.JoinCode == SplitJoinType.NONE && selectItem.SplitCode == SplitJoinType.NONE))
             {
-                double tab1 = double.IsNaN(selectItem.Width) ? 40 : selectItem.Width;
-                Canvas.SetLeft(nextTask, tab1);// them hoac -10 vi goc nam o trong cong 5 la o chính giua
+                double nextTaskLeft = double.IsNaN(selectItem.Width) ? 40 : selectItem.Width;
+                Canvas.SetLeft(nextTask, nextTaskLeft);// them hoac -10 vi goc nam o trong cong 5 la o chính giua
                 Canvas.SetLeft(subTask, -20);// width button // them hoac nho di hinh thang
                 Canvas.SetLeft(alert, 3);
                 Canvas.SetLeft(time, 0);
@@ -1852,17 +1852,17 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         List<DesignerItem> lstSink = GetDesignerItemInOut(current, false);
                         if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                         {
-                            foreach (DesignerItem temp in lstSink)
+                            foreach (DesignerItem sinkItem in lstSink)
                             {
-                                SetActive(temp, true);
-                                SetActive(GetDesignerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
-                                if (temp.TaskType == TaskTypeEnum.StopPoint || GetDesignerItemInOut(temp, false)[0].JoinCode == SplitJoinType.NONE)
+                                SetActive(sinkItem, true);
+                                SetActive(GetDesignerItemInOut(sinkItem, false), true);//set nguyen visibility cua connection va designerItem ke ben
+                                if (sinkItem.TaskType == TaskTypeEnum.StopPoint || GetDesignerItemInOut(sinkItem, false)[0].JoinCode == SplitJoinType.NONE)
                                 {
 
                                 }
                                 else
                                 {
-                                    ProcessAfterTaskCurrent(temp);
+                                    ProcessAfterTaskCurrent(sinkItem);
                                 }
                             }
                         }
@@ -1932,17 +1932,17 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     List<DesignerItem> lstSink = GetDesignerItemInOut(current, false);
                     if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                     {
-                        foreach (DesignerItem temp in lstSink)
+                        foreach (DesignerItem sinkItem in lstSink)
                         {
-                            SetActive(temp, true);
-                            SetActive(GetDesignerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
-                            if (GetDesignerItemInOut(temp, false)[0].JoinCode == SplitJoinType.NONE)
+                            SetActive(sinkItem, true);
+                            SetActive(GetDesignerItemInOut(sinkItem, false), true);//set nguyen visibility cua connection va designerItem ke ben
+                            if (GetDesignerItemInOut(sinkItem, false)[0].JoinCode == SplitJoinType.NONE)
                             {
 
                             }
                             else
                             {
-                                ProcessAfterTaskCurrent(temp);
+                                ProcessAfterTaskCurrent(sinkItem);
                             }
                         }
                     }
@@ -1973,10 +1973,10 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     List<DesignerItem> lstSink = GetDesignerItemInOut(current, false);
                     if (current.SplitCode == SplitJoinType.AND)//cho chay ke tiep
                     {
-                        foreach (DesignerItem temp in lstSink)
+                        foreach (DesignerItem sinkItem in lstSink)
                         {
-                            SetActive(temp, true);
-                            SetActive(GetDesignerItemInOut(temp, false), true);//set nguyen visibility cua connection va designerItem ke ben
+                            SetActive(sinkItem, true);
+                            SetActive(GetDesignerItemInOut(sinkItem, false), true);//set nguyen visibility cua connection va designerItem ke ben
                         }
                     }
                     else//XOR/OR
@@ -1989,29 +1989,29 @@ namespace T_WPF_WorkFlowNets_MetroUI
 
         internal static void ExecuteConnectionCurrent(Connection con, bool autoOrHand)
         {
-            DesignerItem item1 = con.Source.ParentDesignerItem;
-            DesignerItem item2 = con.Sink.ParentDesignerItem;
-            if (item1.SplitCode == SplitJoinType.OR)
+            DesignerItem sourceItem = con.Source.ParentDesignerItem;
+            DesignerItem sinkItem = con.Sink.ParentDesignerItem;
+            if (sourceItem.SplitCode == SplitJoinType.OR)
             {
                 SetActive(con, false);
-                SetActive(item2, true);
-                SetActive(GetDesignerItemInOut(item2, false), true);
+                SetActive(sinkItem, true);
+                SetActive(GetDesignerItemInOut(sinkItem, false), true);
             }
             else
             {
-                SetActive(item2, true);
-                SetActive(GetConnectionInOut(item1, false), false);
-                SetActive(GetDesignerItemInOut(item2, false), true);
+                SetActive(sinkItem, true);
+                SetActive(GetConnectionInOut(sourceItem, false), false);
+                SetActive(GetDesignerItemInOut(sinkItem, false), true);
             }
-            if (isStopPoint(item2))
+            if (isStopPoint(sinkItem))
             {
-                if (IsPrimaryCanvas(item2))
+                if (IsPrimaryCanvas(sinkItem))
                 {
                     CheckErrorFinish();
                 }
                 else
                 {
-                    SetVisibilityBtnInDesignerItemNoCollection(item2, Visibility.Visible, btnDieuKhien.btnCallBack);
+                    SetVisibilityBtnInDesignerItemNoCollection(sinkItem, Visibility.Visible, btnDieuKhien.btnCallBack);
                     // auto thi phải kiểm tra xem trả lại cho sub net đúc không
                     if (flagAuto)
                     {
@@ -2025,7 +2025,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         }
                         else
                         {
-                            DesignerItem OwnerDesignerItem = TokenSupport.OwnerDesignerItem(item2, TokenSupport.arrCanvasAuto, TokenSupport.controlAuto);
+                            DesignerItem OwnerDesignerItem = TokenSupport.OwnerDesignerItem(sinkItem, TokenSupport.arrCanvasAuto, TokenSupport.controlAuto);
                             if (OwnerDesignerItem != null)
                             {
                                 OwnerDesignerItem.FlagRunSub = true;
@@ -2444,7 +2444,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 }
             }
         }
-        private static bool Check1(DesignerItem item)
+        private static bool CheckItemWithSubNet(DesignerItem item)
         {
             bool flag = true;
             if (!CheckItem(item))
@@ -2454,7 +2454,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             }
             if (item.RefCanvas != null)
             {
-                if (!Check2(item.RefCanvas))
+                if (!CheckCanvas(item.RefCanvas))
                 {
                     item.FlagError = true;
                     lstErrorHs.Add(item);
@@ -2463,7 +2463,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             return flag;
         }
 
-        private static bool Check2(DesignerCanvas canvas)
+        private static bool CheckCanvas(DesignerCanvas canvas)
         {
             bool flag = true;
             int count = 0;
@@ -2476,7 +2476,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     {
                         count += item.TimeMax;
                     }
-                    if (!Check1(item) || item.FlagError)
+                    if (!CheckItemWithSubNet(item) || item.FlagError)
                     {
                         flag = false;
                     }
@@ -2484,11 +2484,11 @@ namespace T_WPF_WorkFlowNets_MetroUI
             }
             if (!canvas.IsPrimary)
             {
-                DesignerItem temp = canvas.OwnerDesignerItem;
-                if (temp.TimeMax < count)
+                DesignerItem owner = canvas.OwnerDesignerItem;
+                if (owner.TimeMax < count)
                 {
-                    lstErrorHs.Add(temp);
-                    temp.MsgError += "- Có lỗi về phân chia Time trong Sub của Task này.";
+                    lstErrorHs.Add(owner);
+                    owner.MsgError += "- Có lỗi về phân chia Time trong Sub của Task này.";
                     flag = false;
                 }
             }
@@ -2502,7 +2502,7 @@ namespace T_WPF_WorkFlowNets_MetroUI
             {
                 ClearAlert(a);
             }
-            TokenSupport.Check2(arrCanvas[0]);
+            TokenSupport.CheckCanvas(arrCanvas[0]);
 
             int count = lstErrorHs.Count;
 
@@ -2848,41 +2848,41 @@ btnDieuKhien btn)
             }
         }
 
-        internal static void SetActiveClearColor(DesignerItem a, bool active)
+        internal static void SetActiveClearColor(DesignerItem item, bool active)
         {
             if (active)
             {
-                if (is1Place(a))
+                if (is1Place(item))
                 {
-                    TokenSupport.SetVisibilityTokenInDesignerItem(a, Visibility.Visible, btnDieuKhien.Token);
+                    TokenSupport.SetVisibilityTokenInDesignerItem(item, Visibility.Visible, btnDieuKhien.Token);
                 }
                 else
                 {
-                    TokenSupport.SetVisibilityBtnInDesignerItemClearColor(a, Visibility.Visible, btnDieuKhien.btnStart);
-                    if (a.RefCanvas != null)
+                    TokenSupport.SetVisibilityBtnInDesignerItemClearColor(item, Visibility.Visible, btnDieuKhien.btnStart);
+                    if (item.RefCanvas != null)
                     {
-                        TokenSupport.SetVisibilityBtnInDesignerItemClearColor(a, Visibility.Visible, btnDieuKhien.btnSubNet);
+                        TokenSupport.SetVisibilityBtnInDesignerItemClearColor(item, Visibility.Visible, btnDieuKhien.btnSubNet);
                     }
                 }
             }
             else
             {
-                if (is1Place(a))
+                if (is1Place(item))
                 {
-                    TokenSupport.SetVisibilityTokenInDesignerItem(a, Visibility.Hidden, btnDieuKhien.Token);
+                    TokenSupport.SetVisibilityTokenInDesignerItem(item, Visibility.Hidden, btnDieuKhien.Token);
                 }
                 else
                 {
-                    TokenSupport.SetVisibilityBtnInDesignerItemClearColor(a, Visibility.Hidden, btnDieuKhien.btnStart);
-                    TokenSupport.SetVisibilityBtnInDesignerItemClearColor(a, Visibility.Hidden, btnDieuKhien.btnSubNet);
+                    TokenSupport.SetVisibilityBtnInDesignerItemClearColor(item, Visibility.Hidden, btnDieuKhien.btnStart);
+                    TokenSupport.SetVisibilityBtnInDesignerItemClearColor(item, Visibility.Hidden, btnDieuKhien.btnSubNet);
                 }
             }
         }
 
 
-        internal static void SetActiveClearColor(List<DesignerItem> a, bool active)
+        internal static void SetActiveClearColor(List<DesignerItem> items, bool active)
         {
-            foreach (DesignerItem item in a)
+            foreach (DesignerItem item in items)
             {
                 TokenSupport.SetActiveClearColor(item, active);
             }

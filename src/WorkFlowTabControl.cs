@@ -390,17 +390,17 @@ namespace T_WPF_WorkFlowNets_MetroUI
             // sub-net.
             TokenSupport.SetActive(selectedItem, false);
             TokenSupport.SetActive(TokenSupport.GetDesignerItemInOut(selectedItem, true), false);
-            int baby = arrCanvas.IndexOf(selectedItem.RefCanvas);
+            int subNetIndex = arrCanvas.IndexOf(selectedItem.RefCanvas);
             if (selectedItem.RefCanvas != null)//There are exists subnet.
             {
                 // FlagRunSub goes false while the sub-net runs. PrimaryCallBack sets it back to
                 // true on the owner.
                 selectedItem.FlagRunSub = false;
 
-                control.SelectedIndex = baby;
-                DesignerItem subStart = TokenSupport.GetDesignerItem(arrCanvas[baby], TaskTypeEnum.StartPoint);
+                control.SelectedIndex = subNetIndex;
+                DesignerItem subStart = TokenSupport.GetDesignerItem(arrCanvas[subNetIndex], TaskTypeEnum.StartPoint);
                 // The sub-net is marked as run before execution starts in it.
-                arrCanvas[baby].FlagRan = true;
+                arrCanvas[subNetIndex].FlagRan = true;
                 TokenSupport.ExecuteTaskCurrent(subStart, arrCanvas, control);
             }
 
@@ -1577,15 +1577,15 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     // GetExisting helpers later recognise the parts by these names.
                     resource.Name = splitjoin;
                     resource.Height = 40;
-                    Path NoneJoin = this.FindResource(join) as Path;
-                    NoneJoin.Name = join;
-                    NoneJoin.Width = 20;
-                    NoneJoin.Height = resource.Height;
-                    Canvas.SetLeft(NoneJoin, 0);
+                    Path joinShape = this.FindResource(join) as Path;
+                    joinShape.Name = join;
+                    joinShape.Width = 20;
+                    joinShape.Height = resource.Height;
+                    Canvas.SetLeft(joinShape, 0);
                     Canvas.SetLeft(resource, 20);
-                    container.Children.Add(NoneJoin);
+                    container.Children.Add(joinShape);
                     container.Children.Add(resource);
-                    container.Width = resource.Width + NoneJoin.Width;
+                    container.Width = resource.Width + joinShape.Width;
                     container.Height = resource.Height;
                     return container;
                 case "NoneSplit":
@@ -1599,15 +1599,15 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     resource1.Width = 40;
                     resource1.Height = 40;
                     resource1.Name = splitjoin;
-                    Path NoneSplit = this.FindResource(join) as Path;
-                    NoneSplit.Name = join;
-                    NoneSplit.Width = 20;
-                    NoneSplit.Height = resource1.Height;
-                    Canvas.SetLeft(NoneSplit, 40);
+                    Path splitShape = this.FindResource(join) as Path;
+                    splitShape.Name = join;
+                    splitShape.Width = 20;
+                    splitShape.Height = resource1.Height;
+                    Canvas.SetLeft(splitShape, 40);
                     Canvas.SetLeft(resource1, 0);
-                    container.Children.Add(NoneSplit);
+                    container.Children.Add(splitShape);
                     container.Children.Add(resource1);
-                    container.Width = resource1.Width + NoneSplit.Width;
+                    container.Width = resource1.Width + splitShape.Width;
                     container.Height = resource1.Height;
                     return container;
                 default:
@@ -1823,8 +1823,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
             TabControl control = this.FindName("drawingTab") as TabControl;
             if (control != null)
             {
-                DesignerCanvas obj = Generate_TabItem_DesignerCanvas(control);//Add SubNet
-                if (obj == null)
+                DesignerCanvas subNetCanvas = Generate_TabItem_DesignerCanvas(control);//Add SubNet
+                if (subNetCanvas == null)
                 {
                     FirstFloor.ModernUI.Windows.Controls.ModernDialog.ShowMessage("Tạo sơ đồ con không thành.", "Cảnh Báo!", MessageBoxButton.OK);
                     return;
@@ -2055,9 +2055,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
                 {
                     Directory.CreateDirectory(target);
                 }
-                string filePDFPath = Generate_FileName() + ".xps";
+                string xpsFileName = Generate_FileName() + ".xps";
                 TabControl control = this.FindName("drawingTab") as TabControl;
-                string filePath = System.IO.Path.Combine(target, filePDFPath);
+                string filePath = System.IO.Path.Combine(target, xpsFileName);
 
                 doc = new FixedDocument();
                 page = new FixedPage();
@@ -2361,9 +2361,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
                             // DesignerItems, since connections are added in the next pass.
                             foreach (DesignerItem designerItem in drawingCanvas.Children)
                             {
-                                Guid oriName;
-                                Guid.TryParse(designerCanvasXML.Element("OwnerDesignerItem").Value, out oriName);
-                                if (oriName.Equals(designerItem.ID))
+                                Guid ownerID;
+                                Guid.TryParse(designerCanvasXML.Element("OwnerDesignerItem").Value, out ownerID);
+                                if (ownerID.Equals(designerItem.ID))
                                 {
                                     foreach (DesignerCanvas drawingCanvasRelate in arrCanvas)
                                     {
@@ -2613,13 +2613,13 @@ namespace T_WPF_WorkFlowNets_MetroUI
         }
 
         //Create Load Star Stop For Designer.
-        private void Load_StartStopPoint(string str, DesignerCanvas canvas)
+        private void Load_StartStopPoint(string resourceKey, DesignerCanvas canvas)
         {
 
-            switch (str)
+            switch (resourceKey)
             {
                 case "StartPoint":
-                    Path startPoint = this.FindResource(str) as Path;
+                    Path startPoint = this.FindResource(resourceKey) as Path;
                     if (startPoint != null)
                     {
                         DesignerItem designerItem = new DesignerItem();
@@ -2660,8 +2660,8 @@ namespace T_WPF_WorkFlowNets_MetroUI
                     }
                     break;
                 case "StopPoint":
-                    Path StopPoint = this.FindResource(str) as Path;
-                    if (StopPoint != null)
+                    Path stopPoint = this.FindResource(resourceKey) as Path;
+                    if (stopPoint != null)
                     {
                         DesignerItem designerItem = new DesignerItem();
                         Point position = new Point(800, 250);
@@ -2705,12 +2705,12 @@ namespace T_WPF_WorkFlowNets_MetroUI
                         Canvas.SetLeft(btnCallBack, designerItem.Width / 2 - 10);
                         Canvas.SetTop(btnCallBack, 65);
                         //Add Callback to Button.
-                        Canvas container1 = new Canvas();
-                        container1.Children.Add(callBackStylePath);
-                        btnCallBack.Content = container1;//Add Path to Callback.
+                        Canvas callBackContent = new Canvas();
+                        callBackContent.Children.Add(callBackStylePath);
+                        btnCallBack.Content = callBackContent;//Add Path to Callback.
 
 
-                        containerCanvas.Children.Add(StopPoint);
+                        containerCanvas.Children.Add(stopPoint);
                         containerCanvas.Children.Add(txtName);
                         containerCanvas.Children.Add(btnCallBack);
                         designerItem.Content = containerCanvas;
@@ -2731,9 +2731,9 @@ namespace T_WPF_WorkFlowNets_MetroUI
         }
 
         //Utility for Task
-        private void ApplyTextBlockBinding(DesignerItem newItem, TextBlock txtName, string s)
+        private void ApplyTextBlockBinding(DesignerItem newItem, TextBlock txtName, string pathName)
         {
-            Binding binding = new Binding(s);
+            Binding binding = new Binding(pathName);
             binding.Source = newItem;
             txtName.SetBinding(TextBlock.TextProperty, binding);
         }
@@ -2866,14 +2866,14 @@ namespace T_WPF_WorkFlowNets_MetroUI
         #region Working With Property and Setter INotifyChange
 
         //For OnPropertyChanged Event
-        private void OnPropertyChanged(string filename)
+        private void OnPropertyChanged(string propertyName)
         {
             // The handler is copied to a local so that an unsubscribe between the check and the
             // call cannot make it null.
             PropertyChangedEventHandler handler = PropertyChanged;//PropertyChangedEventHandler was assigned to EventHandle
             if (handler != null)
             {
-                handler(this, new PropertyChangedEventArgs(filename));
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
         #endregion

@@ -44,15 +44,15 @@ namespace T_WPF_WorkFlowNets_MetroUI.View
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            int intmax;
-            bool isint = int.TryParse(txtTimeMax.Text, out intmax);
-            int intmin;
-            bool isint1 = int.TryParse(txtTimeMin.Text, out intmin);
+            int timeMax;
+            bool isTimeMaxInt = int.TryParse(txtTimeMax.Text, out timeMax);
+            int timeMin;
+            bool isTimeMinInt = int.TryParse(txtTimeMin.Text, out timeMin);
             // Both parses must succeed before the range check, since a failed TryParse leaves its
             // value at 0.
-            if (isint == true && isint1 == true)
+            if (isTimeMaxInt == true && isTimeMinInt == true)
             {
-                if (intmax >= intmin)
+                if (timeMax >= timeMin)
                 {
                     // The text was already parsed above, so the fallbacks 4 and 2 and the
                     // "Unnamed" name are never reached.
@@ -61,20 +61,20 @@ namespace T_WPF_WorkFlowNets_MetroUI.View
                     this.Close();
                 }
             }
-            if(!isint)
+            if(!isTimeMaxInt)
             {
                 txtTimeMax.Focus();
                 txtTimeMax.SelectAll();
             }
             // Checked after Max, so when both fail focus ends on Min.
-            if(!isint1)
+            if(!isTimeMinInt)
             {
                 txtTimeMin.Focus();
                 txtTimeMin.SelectAll();
             }
             // Compared only when both parsed, since a failed parse leaves its value at 0; after a
             // successful submit the window is already closed.
-            if (isint && isint1 && intmax < intmin)
+            if (isTimeMaxInt && isTimeMinInt && timeMax < timeMin)
             {
                 ModernDialog.ShowMessage("Max phải lớn hơn hoặc bằng Min.", "Cảnh báo!", MessageBoxButton.OK);
                 txtTimeMax.Focus();
